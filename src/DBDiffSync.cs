@@ -5,14 +5,12 @@ using System.Threading;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO;
-using PWGResources.CommonResources;
 using CommonResources;
 using PWGGlobals;
 using PWGCOMMAND;
 using PWGSERVICE;
 using PWGDBDEFS;
-using CommonResourcesRes;
-using ZCompression.Zip;
+using Ionic.Zip;
 
 
 namespace RalriTec

@@ -1,10 +1,8 @@
 using PWGBACKUPDEFS;
-using PWGCommonResources;
 using PWGGlobals;
 using System.ComponentModel;
 using System.Windows.Forms;
-using ZCompression;
-using ZCompression.Zip;
+using Ionic.Zip;
 
 namespace RalriTec
 {

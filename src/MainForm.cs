@@ -15,7 +15,6 @@ using PWGGlobals;
 using PWGCOMMAND;
 using PWGSERVICE;
 using MD5COMPUTE;
-using ZCOMPRESS;
 using TRANSLATE;
 
 namespace RalriTec {
@@ -1019,6 +1018,7 @@ namespace RalriTec {
             this.treeMenu.ShowPlusMinus = false;
             this.treeMenu.ShowRootLines = false;
             this.treeMenu.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.treeViewMenu_AfterSelect);
+            this.treeMenu.BeforeSelect += new System.Windows.Forms.TreeViewCancelEventHandler(this.treeViewMenu_BeforeSelect);
             // 
             // textBoxDeviceInfo
             // 

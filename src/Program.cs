@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using PWGGlobals;
 using System.Threading;
-using CommonResources.Resources;
 
 namespace RalriTec
 {

@@ -1,20 +1,12 @@
 using System.Windows.Forms;
-using PWGResources.Resources;
-using CommonResources.Resources;
 using CommonResources;
-using CommonCommand;
 using Microsoft.Win32;
-using SCManagement;
-using SCService;
 using System.Timers;
-using ZSystem;
 using System.Net.Mail;
 using System.Net.Mime;
 using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
-using ZCompression;
 using System.Security.Cryptography;
-using PWGChecksum;
 namespace RalriTec
 {
   public class TheApp : PWGGlobals.StaticGlobals

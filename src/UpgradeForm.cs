@@ -1,8 +1,6 @@
 namespace RalriTec
 {
-    using PWGCommonResources;
     using PWGGlobals;
-    using PWGService;
     using PWGTEMPLATE;
     using System;
     using System.Collections.Generic;
@@ -11,7 +9,7 @@ namespace RalriTec
     using System.IO;
     using System.Linq;
     using System.Windows.Forms;
-    using ZCompression.Zip;
+    using Ionic.Zip;
 
     public class UpgradeForm : Form
     {

@@ -1,5 +1,4 @@
-using SYRIMEXResources;
-using SYRIMEXGlobals;
+using PWGGlobals;
 using System;
 using System.IO;
 using System.Collections.Generic;
@@ -12,7 +11,7 @@ using PWGBACKUPDEFS;
 using PWGCHECKSUM;
 using MD5COMPUTE;
 using CommonResources;
-using ZCompression.Zip;
+using Ionic.Zip;
 
 
 namespace RalriTec
@@ -64,7 +63,7 @@ namespace RalriTec
 		{
 			Dock = DockStyle.Fill;
 
-			SYRIMEXGlobals.StaticGlobals.SetTheme(new List<StaticGlobals.s_PANEL>
+			PWGGlobals.StaticGlobals.SetTheme(new List<StaticGlobals.s_PANEL>
             {
                 { new StaticGlobals.s_PANEL(this, labelTitle) },
                 { new StaticGlobals.s_PANEL(panelInfo, labelInfo) },
@@ -82,7 +81,7 @@ namespace RalriTec
 			EncodeButton.Enabled = false;
 
 			// disable the menu 
-			SYRIMEXGlobals.StaticGlobals.DisableTreeMenu();
+			PWGGlobals.StaticGlobals.DisableTreeMenu();
 
 			// hide the second unit panels
 			panelFile2.Visible = false;
@@ -293,10 +292,10 @@ namespace RalriTec
 
                         textBoxSN.Text = BitConverter.ToString(U.DATA.CarData.SerialNumber).Replace("-", String.Empty);
                         textBoxCustomer.Text = U.DATA.CarData.CustomCode;
-                        textBoxType.Text = StaticGlobals.Common.GetEnumDescriptionFromValue((DEV_TYPE)U.DATA.CarData.SYRIMEX_Type);
-                        textBoxHW.Text = CNV.WordToVersionNumber(U.DATA.CarData.SYRIMEX_HW);
-                        textBoxFW.Text = CNV.WordToVersionNumber(U.DATA.CarData.SYRIMEX_SW);
-                        textBoxProtocol.Text = Convert.ToString(U.DATA.CarData.SYRIMEX_Protocol) + " Ver." + CNV.WordToVersionNumber(U.DATA.CarData.SYRIMEX_PRT_SW);
+                        textBoxType.Text = StaticGlobals.Common.GetEnumDescriptionFromValue((DEV_TYPE)U.DATA.CarData.PWG_Type);
+                        textBoxHW.Text = CNV.WordToVersionNumber(U.DATA.CarData.PWG_HW);
+                        textBoxFW.Text = CNV.WordToVersionNumber(U.DATA.CarData.PWG_SW);
+                        textBoxProtocol.Text = Convert.ToString(U.DATA.CarData.PWG_Protocol) + " Ver." + CNV.WordToVersionNumber(U.DATA.CarData.PWG_PRT_SW);
                         textBoxEcuFamily.Text = "fam. 0x" + Convert.ToString(U.DATA.CarData.EcuFam, 16) + " - mod. 0x" + Convert.ToString(U.DATA.CarData.EcuModel, 16);
                         textBoxEcuType.Text = U.DATA.CarData.ECUDesc.Type.Description;
                         textBoxEcuHW.Text = U.DATA.CarData.ECUDesc.HW.Description;
@@ -522,10 +521,10 @@ namespace RalriTec
 
                         textBoxSN2.Text = BitConverter.ToString(U.DATA_TCM.CarData.SerialNumber).Replace("-", String.Empty);
                         textBoxCustomer2.Text = U.DATA_TCM.CarData.CustomCode;
-                        textBoxType2.Text = StaticGlobals.Common.GetEnumDescriptionFromValue((DEV_TYPE)U.DATA_TCM.CarData.SYRIMEX_Type);
-                        textBoxHW2.Text = CNV.WordToVersionNumber(U.DATA_TCM.CarData.SYRIMEX_HW);
-                        textBoxFW2.Text = CNV.WordToVersionNumber(U.DATA_TCM.CarData.SYRIMEX_SW);
-                        textBoxProtocol2.Text = Convert.ToString(U.DATA_TCM.CarData.SYRIMEX_Protocol) + " Ver." + CNV.WordToVersionNumber(U.DATA_TCM.CarData.SYRIMEX_PRT_SW);
+                        textBoxType2.Text = StaticGlobals.Common.GetEnumDescriptionFromValue((DEV_TYPE)U.DATA_TCM.CarData.PWG_Type);
+                        textBoxHW2.Text = CNV.WordToVersionNumber(U.DATA_TCM.CarData.PWG_HW);
+                        textBoxFW2.Text = CNV.WordToVersionNumber(U.DATA_TCM.CarData.PWG_SW);
+                        textBoxProtocol2.Text = Convert.ToString(U.DATA_TCM.CarData.PWG_Protocol) + " Ver." + CNV.WordToVersionNumber(U.DATA_TCM.CarData.PWG_PRT_SW);
                         textBoxEcuFamily2.Text = "fam. 0x" + Convert.ToString(U.DATA_TCM.CarData.EcuFam, 16) + " - mod. 0x" + Convert.ToString(U.DATA_TCM.CarData.EcuModel, 16);
                         textBoxEcuType2.Text = U.DATA_TCM.CarData.ECUDesc.Type.Description;
                         textBoxEcuHW2.Text = U.DATA_TCM.CarData.ECUDesc.HW.Description;
@@ -1033,8 +1032,8 @@ namespace RalriTec
                     // matching original is missing, and the service is connected. The engine side
                     // takes priority, so if both units lack an original, only the engine one is
                     // offered in this pass.
-                    if (((_IsSetDiff_ECU && (!U.ORI.Present)) && (StaticGlobals.SYRIMEXService.IsConnected())) ||
-                        ((_IsSetDiff_TCM && (!U.ORI_TCM.Present)) && (StaticGlobals.SYRIMEXService.IsConnected())))
+                    if (((_IsSetDiff_ECU && (!U.ORI.Present)) && (StaticGlobals.PWGService.IsConnected())) ||
+                        ((_IsSetDiff_TCM && (!U.ORI_TCM.Present)) && (StaticGlobals.PWGService.IsConnected())))
                     {
                         if ((_IsSetDiff_ECU && !U.ORI.Present))
                         {
@@ -1156,7 +1155,7 @@ namespace RalriTec
 			{
 				goto MY_EXIT4;
 			}
-			StaticGlobals.LOC.ErrorMessage(StaticGlobals.SYRIMEXService.ErrorText(r));
+			StaticGlobals.LOC.ErrorMessage(StaticGlobals.PWGService.ErrorText(r));
 			goto MY_EXIT4;
 
 			MY_EXIT3:
@@ -3047,33 +3046,33 @@ namespace RalriTec
             // file name comes back in DevID. All others download by calibration ID, or by software
             // ID when the calibration ID is empty, with a .ori extension on save.
             if (
-                bufferData.CarData.SYRIMEX_Protocol == 99 || bufferData.CarData.SYRIMEX_Protocol == 268 || bufferData.CarData.SYRIMEX_Protocol == 100 ||
-                bufferData.CarData.SYRIMEX_Protocol == 103 || bufferData.CarData.SYRIMEX_Protocol == 104 || bufferData.CarData.SYRIMEX_Protocol == 105 ||
-                bufferData.CarData.SYRIMEX_Protocol == 107 || bufferData.CarData.SYRIMEX_Protocol == 140 || bufferData.CarData.SYRIMEX_Protocol == 170 ||
-                bufferData.CarData.SYRIMEX_Protocol == 187 || bufferData.CarData.SYRIMEX_Protocol == 203 || bufferData.CarData.SYRIMEX_Protocol == 108 ||
+                bufferData.CarData.PWG_Protocol == 99 || bufferData.CarData.PWG_Protocol == 268 || bufferData.CarData.PWG_Protocol == 100 ||
+                bufferData.CarData.PWG_Protocol == 103 || bufferData.CarData.PWG_Protocol == 104 || bufferData.CarData.PWG_Protocol == 105 ||
+                bufferData.CarData.PWG_Protocol == 107 || bufferData.CarData.PWG_Protocol == 140 || bufferData.CarData.PWG_Protocol == 170 ||
+                bufferData.CarData.PWG_Protocol == 187 || bufferData.CarData.PWG_Protocol == 203 || bufferData.CarData.PWG_Protocol == 108 ||
 
-                bufferData.CarData.SYRIMEX_Protocol == 109 || bufferData.CarData.SYRIMEX_Protocol == 110 || bufferData.CarData.SYRIMEX_Protocol == 111 ||
-                bufferData.CarData.SYRIMEX_Protocol == 112 || bufferData.CarData.SYRIMEX_Protocol == 113 || bufferData.CarData.SYRIMEX_Protocol == 114 ||
-                bufferData.CarData.SYRIMEX_Protocol == 115 || bufferData.CarData.SYRIMEX_Protocol == 151 || bufferData.CarData.SYRIMEX_Protocol == 213 ||
-                bufferData.CarData.SYRIMEX_Protocol == 220 || bufferData.CarData.SYRIMEX_Protocol == 155 || bufferData.CarData.SYRIMEX_Protocol == 231 ||
+                bufferData.CarData.PWG_Protocol == 109 || bufferData.CarData.PWG_Protocol == 110 || bufferData.CarData.PWG_Protocol == 111 ||
+                bufferData.CarData.PWG_Protocol == 112 || bufferData.CarData.PWG_Protocol == 113 || bufferData.CarData.PWG_Protocol == 114 ||
+                bufferData.CarData.PWG_Protocol == 115 || bufferData.CarData.PWG_Protocol == 151 || bufferData.CarData.PWG_Protocol == 213 ||
+                bufferData.CarData.PWG_Protocol == 220 || bufferData.CarData.PWG_Protocol == 155 || bufferData.CarData.PWG_Protocol == 231 ||
                 
-                bufferData.CarData.SYRIMEX_Protocol == 224 || bufferData.CarData.SYRIMEX_Protocol == 173 || bufferData.CarData.SYRIMEX_Protocol == 179 ||
-                bufferData.CarData.SYRIMEX_Protocol == 195 || bufferData.CarData.SYRIMEX_Protocol == 180 || bufferData.CarData.SYRIMEX_Protocol == 182 ||
-                bufferData.CarData.SYRIMEX_Protocol == 185 || bufferData.CarData.SYRIMEX_Protocol == 199 || bufferData.CarData.SYRIMEX_Protocol == 182 ||
-                bufferData.CarData.SYRIMEX_Protocol == 209 || bufferData.CarData.SYRIMEX_Protocol == 217 || bufferData.CarData.SYRIMEX_Protocol == 226 ||
+                bufferData.CarData.PWG_Protocol == 224 || bufferData.CarData.PWG_Protocol == 173 || bufferData.CarData.PWG_Protocol == 179 ||
+                bufferData.CarData.PWG_Protocol == 195 || bufferData.CarData.PWG_Protocol == 180 || bufferData.CarData.PWG_Protocol == 182 ||
+                bufferData.CarData.PWG_Protocol == 185 || bufferData.CarData.PWG_Protocol == 199 || bufferData.CarData.PWG_Protocol == 182 ||
+                bufferData.CarData.PWG_Protocol == 209 || bufferData.CarData.PWG_Protocol == 217 || bufferData.CarData.PWG_Protocol == 226 ||
 
-                bufferData.CarData.SYRIMEX_Protocol == 202 || bufferData.CarData.SYRIMEX_Protocol == 206 || bufferData.CarData.SYRIMEX_Protocol == 201 ||
-                bufferData.CarData.SYRIMEX_Protocol == 221 || bufferData.CarData.SYRIMEX_Protocol == 139 || bufferData.CarData.SYRIMEX_Protocol == 44 ||
-                bufferData.CarData.SYRIMEX_Protocol == 259 || bufferData.CarData.SYRIMEX_Protocol == 260 || bufferData.CarData.SYRIMEX_Protocol == 119 ||
-                bufferData.CarData.SYRIMEX_Protocol == 188 || bufferData.CarData.SYRIMEX_Protocol == 6 || bufferData.CarData.SYRIMEX_Protocol == 131 ||
-                bufferData.CarData.SYRIMEX_Protocol == 236 || bufferData.CarData.SYRIMEX_Protocol == 196 || bufferData.CarData.SYRIMEX_Protocol == 256 ||
+                bufferData.CarData.PWG_Protocol == 202 || bufferData.CarData.PWG_Protocol == 206 || bufferData.CarData.PWG_Protocol == 201 ||
+                bufferData.CarData.PWG_Protocol == 221 || bufferData.CarData.PWG_Protocol == 139 || bufferData.CarData.PWG_Protocol == 44 ||
+                bufferData.CarData.PWG_Protocol == 259 || bufferData.CarData.PWG_Protocol == 260 || bufferData.CarData.PWG_Protocol == 119 ||
+                bufferData.CarData.PWG_Protocol == 188 || bufferData.CarData.PWG_Protocol == 6 || bufferData.CarData.PWG_Protocol == 131 ||
+                bufferData.CarData.PWG_Protocol == 236 || bufferData.CarData.PWG_Protocol == 196 || bufferData.CarData.PWG_Protocol == 256 ||
 
-                bufferData.CarData.SYRIMEX_Protocol == 257 || bufferData.CarData.SYRIMEX_Protocol == 258 || bufferData.CarData.SYRIMEX_Protocol == 261 ||
-                bufferData.CarData.SYRIMEX_Protocol == 269 || bufferData.CarData.SYRIMEX_Protocol == 270 || bufferData.CarData.SYRIMEX_Protocol == 272 ||
-                bufferData.CarData.SYRIMEX_Protocol == 273 || bufferData.CarData.SYRIMEX_Protocol == 275 ||
-                bufferData.CarData.SYRIMEX_Protocol == 149)
+                bufferData.CarData.PWG_Protocol == 257 || bufferData.CarData.PWG_Protocol == 258 || bufferData.CarData.PWG_Protocol == 261 ||
+                bufferData.CarData.PWG_Protocol == 269 || bufferData.CarData.PWG_Protocol == 270 || bufferData.CarData.PWG_Protocol == 272 ||
+                bufferData.CarData.PWG_Protocol == 273 || bufferData.CarData.PWG_Protocol == 275 ||
+                bufferData.CarData.PWG_Protocol == 149)
 			{
-				r = StaticGlobals.SYRIMEXService.DownloadOriFileVR(StaticGlobals.masterDevice.Info.OwnerID, DataVR, ref decrypt_Buffer, ref DevID);
+				r = StaticGlobals.PWGService.DownloadOriFileVR(StaticGlobals.masterDevice.Info.OwnerID, DataVR, ref decrypt_Buffer, ref DevID);
                 // DownloadOriFileVR returns 1 when a file was delivered, which is mapped to 0. A
                 // result of 0 means nothing was delivered and is mapped to 2, which the check
                 // below turns into error 4.
@@ -3087,7 +3086,7 @@ namespace RalriTec
             }
 			else
 			{
-				r = StaticGlobals.SYRIMEXService.DownloadOriFile(data_id_to_check, StaticGlobals.masterDevice.Info.OwnerID, ref decrypt_Buffer);
+				r = StaticGlobals.PWGService.DownloadOriFile(data_id_to_check, StaticGlobals.masterDevice.Info.OwnerID, ref decrypt_Buffer);
 
                 restponse = data_id_to_check + ".zip";
 				FileExt = ".ori";

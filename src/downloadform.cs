@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
-using ZCompression.Zip;
+using Ionic.Zip;
 
 namespace RalriTec
 {
@@ -1228,7 +1228,7 @@ namespace RalriTec
 
             SaveFileDialog dlg = new SaveFileDialog();
             MemoryStream outputStream = null;
-            ZCompression.Zip.ZipFile zip = new ZCompression.Zip.ZipFile(fileZip);
+            Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile(fileZip);
 
             // A fresh stream is created for each entry, so only the last entry's content is kept.
             // With no entries, outputStream stays null.

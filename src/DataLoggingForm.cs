@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace RalriTec
+{
+    public class DataLoggingForm : Form
+    {
+    }
+}

@@ -1,0 +1,38 @@
+// Stand-in for the maker's server: statistics and the original-file data bank, logs and templates.
+using System;
+
+namespace PWGSERVICE
+{
+    public partial class PWGService
+    {
+        public int UploadStatistics(string owner, string ecuId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DownloadOriFileVR(string owner, byte[] data, ref byte[] zip, ref string name)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int DownloadOriFile(string name, string owner, ref byte[] zip)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void UploadTemplateName(string owner, string sn, string file)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void SendLOG(string sn, string source, string text)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void UploadDbDiffStatistics(string owner, string protocol)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
