@@ -84,6 +84,7 @@ namespace RalriTec
 
                 string TmpPath = StaticGlobals.UpdateDir + "\\tmp";
 
+                StaticGlobals.Common.DeleteDirectory(TmpPath, true);
                 Directory.CreateDirectory(TmpPath);
 
                 bool Extracted = true;

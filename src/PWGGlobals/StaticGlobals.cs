@@ -297,49 +297,100 @@ namespace PWGGlobals
         #endregion
 
         #region template
+        /// <summary>
+        /// Immagini del template nella cartella GRAPHICS del dispositivo
+        /// </summary>
         public static int UpgradeTemplateGraphics(string tmpDir, s_TEMPLATE template, int dev)
         {
-            throw new NotImplementedException();
+            return UploadTemplateFiles(tmpDir, "GRAPHICS", template.Graphics, dev);
         }
 
+        /// <summary>
+        /// Elenco delle lingue disponibili sul dispositivo
+        /// </summary>
         public static int UpgradeTemplateLanguageIndex(s_TEMPLATE template, int dev)
         {
-            throw new NotImplementedException();
+            return UploadTemplateSetting("LANGUAGES", string.Join(",", template.Languages), dev);
         }
 
         public static int UpgradeTemplateCustomLanguages(string tmpDir, s_TEMPLATE template, int dev)
         {
-            throw new NotImplementedException();
+            return UploadTemplateFiles(tmpDir, "LANGUAGES", template.CustomLanguages, dev);
         }
 
         public static int UpgradeTemplateCustomDatalogging(string tmpDir, s_TEMPLATE template, int dev)
         {
-            throw new NotImplementedException();
+            return UploadTemplateFiles(tmpDir, "LANGUAGES", template.CustomDatalogging, dev);
         }
 
         public static int UpgradeTemplateBrightness(s_TEMPLATE template, int dev)
         {
-            throw new NotImplementedException();
+            return UploadTemplateSetting("BRIGHTNESS", template.Brightness, dev);
         }
 
         public static int UpgradeTemplateManagementEcu(s_TEMPLATE template, int dev)
         {
-            throw new NotImplementedException();
+            return UploadTemplateSetting("MANAGEMENT_ECU", template.ManagementEcu, dev);
         }
 
         public static int UpgradeTemplateReseller(s_TEMPLATE template, int dev)
         {
-            throw new NotImplementedException();
+            return UploadTemplateSetting("RESELLER", template.Reseller, dev);
         }
 
         public static int UpgradeTemplateStartupLanguage(s_TEMPLATE template, int dev)
         {
-            throw new NotImplementedException();
+            return UploadTemplateSetting("START_LANGUAGE", template.StartupLanguage, dev);
         }
 
+        /// <summary>
+        /// Lista veicoli del template, caricata con il nome di default del gruppo (custom: con il suffisso delle liste personalizzate)
+        /// </summary>
         public static int UpgradeTemplateVehicleList(string tmpDir, s_TEMPLATE template, int dev, bool custom)
         {
-            throw new NotImplementedException();
+            if (template.VehicleList == string.Empty)
+                return 0;
+            string name = DefaultVehiclesFileName(template.VehicleGroup.ToUpper()) + (custom ? VehicleList.DefaultCustomSuffix : "") + VehicleList.DefaultListFileExt;
+            try
+            {
+                return PWGIII.Write_File(dev, "VEHICLES", name, File.ReadAllBytes(Path.Combine(tmpDir, template.VehicleList)));
+            }
+            catch (Exception ex)
+            {
+                WriteSoftwareLog(ex);
+                return -1;
+            }
+        }
+
+        /// <summary>
+        /// Carica nella cartella del dispositivo i file del template estratti in tmpDir; si ferma al primo errore
+        /// </summary>
+        private static int UploadTemplateFiles(string tmpDir, string deviceDir, List<string> files, int dev)
+        {
+            try
+            {
+                int ret = 0;
+                foreach (string f in files)
+                {
+                    ret = PWGIII.Write_File(dev, deviceDir, f, File.ReadAllBytes(Path.Combine(tmpDir, f)));
+                    if (ret != 0)
+                        break;
+                }
+                return ret;
+            }
+            catch (Exception ex)
+            {
+                WriteSoftwareLog(ex);
+                return -1;
+            }
+        }
+
+        /// <summary>
+        /// Scrive un'impostazione del dispositivo, se il template la indica
+        /// </summary>
+        private static int UploadTemplateSetting(string key, string value, int dev)
+        {
+            return value == string.Empty ? 0 : PWGIII.Write_Setting(dev, key, value);
         }
         #endregion
     }

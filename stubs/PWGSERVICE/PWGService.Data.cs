@@ -22,7 +22,8 @@ namespace PWGSERVICE
 
         public void UploadTemplateName(string owner, string sn, string file)
         {
-            throw new NotImplementedException();
+            if (IsConnected())
+                System.IO.File.AppendAllText(System.IO.Path.Combine(ServerFolder, "statistics.txt"), "TEMPLATE;" + owner + ";" + sn + ";" + file + Environment.NewLine);
         }
 
         public void SendLOG(string sn, string source, string text)
