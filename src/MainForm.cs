@@ -751,7 +751,7 @@ namespace RalriTec {
             // "C:\P\ProgramDataX\a.lst" does not match base "C:\P\ProgramData". GetFullPath
             // resolves "..", so "C:\P\ProgramData\..\x.lst" becomes "C:\P\x.lst" and returns
             // false.
-            string root = Path.GetFullPath(baseDir).TrimEnd('\\') + "\\";
+            string root = Path.GetFullPath(baseDir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             return Path.GetFullPath(path).StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
 

@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using CommonResources;
+using MD5COMPUTE;
 using PWGCOMMAND;
 using PWGSERVICE;
 using PWGTEMPLATE;
@@ -243,44 +246,145 @@ namespace PWGGlobals
         #endregion
 
         #region aggiornamenti
+        /// <summary>
+        /// Lista veicoli personalizzata: i veicoli della lista del gruppo del dispositivo il cui database
+        /// (DBDiff o CambioDBDiff) e' presente nel dispositivo. Senza lista del gruppo non crea nulla.
+        /// </summary>
         public static int CreateCustomVehicleList()
         {
-            throw new NotImplementedException();
+            try
+            {
+                s_VEHICLE_INFO vi = VehicleInfo.First(x => x.VehicleType == masterDevice.Info.Contracts);
+                s_VEHICLE_FILE vehicles = new s_VEHICLE_FILE(Common.GetEnumDefaultValue(vi.VehicleGroup));
+                if (VehicleList.LoadFromFile(Path.Combine(ProtocolsDir, vi.VehiclesFileName + VehicleList.DefaultListFileExt), ref vehicles) != 0)
+                    return 0;
+                List<s_REPORT> report = new List<s_REPORT>();
+                int err = PWGIII.Download_Report(0, ref report);
+                if (err != 0)
+                    return err;
+                Func<string, bool> onDevice = db => !string.IsNullOrEmpty(db) &&
+                    report.Any(r => Path.GetFileName(r.FileName).StartsWith(db, StringComparison.OrdinalIgnoreCase));
+                File.WriteAllLines(Path.Combine(ProtocolsDir, vi.VehiclesFileName + VehicleList.DefaultCustomSuffix + VehicleList.DefaultListFileExt),
+                    vehicles.Vehicles.Where(v => onDevice(v.DBDiff) || onDevice(v.CambioDBDiff)).Select(v => string.Join(";", v.Brand, v.Model,
+                        v.ModelDesc, v.Engine, v.HP, v.ECUModel, v.ECUVersion, v.CambioType, v.CambioModel, v.DBDiff, v.CambioDBDiff)));
+                return 0;
+            }
+            catch (Exception ex)
+            {
+                WriteSoftwareLog(ex);
+                return PWGIII.ERR_COMMAND;
+            }
+        }
+
+        /// <summary>
+        /// Scarica nella cartella i file del pacchetto del servizio che non vi sono gia' (isCurrent);
+        /// restituisce -7 se non c'e' nulla da scaricare, con il messaggio dell'errore
+        /// </summary>
+        private static int DownloadPackage(string kind, string name, string dir, Func<s_UPDFILEINFO, bool> isCurrent, ref string message)
+        {
+            try
+            {
+                List<s_UPDFILEINFO> files = new List<s_UPDFILEINFO>();
+                int err = PWGService.MakePackageList(kind, name, ref files);
+                files.RemoveAll(x => isCurrent(x));
+                if (err == 0 && files.Count == 0)
+                    err = PWGService.ERR_NO_FILE_TO_DOWNLOAD;
+                for (int i = 0; err == 0 && i < files.Count; i++)
+                {
+                    byte[] data = null;
+                    err = PWGService.DownloadFile(files[i], ref data);
+                    if (err == 0)
+                    {
+                        string fileName = Path.Combine(dir, files[i].Name);
+                        Directory.CreateDirectory(Path.GetDirectoryName(fileName));
+                        File.WriteAllBytes(fileName, data);
+                    }
+                }
+                if (err != 0)
+                    message = PWGService.ErrorText(err);
+                return err;
+            }
+            catch (Exception ex)
+            {
+                WriteSoftwareLog(ex);
+                message = ex.Message;
+                return -1;
+            }
+        }
+
+        /// <summary>
+        /// Il file del pacchetto c'e' gia' uguale (stesso MD5) nella cartella
+        /// </summary>
+        private static bool IsInFolder(string dir, s_UPDFILEINFO file)
+        {
+            string fileName = Path.Combine(dir, file.Name);
+            return File.Exists(fileName) && !new MD5Comp().Compare(File.ReadAllBytes(fileName), file.MD5);
         }
 
         public static int DownloadUpdater(string name, string dir, ref string message)
         {
-            throw new NotImplementedException();
+            return DownloadPackage("updater", name, dir, f => IsInFolder(dir, f), ref message);
         }
 
         public static int DownloadInstallation(string name, string dir, ref string message)
         {
-            throw new NotImplementedException();
+            return DownloadPackage("installation", name, dir, f => IsInFolder(dir, f), ref message);
         }
 
+        /// <summary>
+        /// Avvia l'installazione scaricata in UpdateDir
+        /// </summary>
         public static void StartInstallation(string fileName)
         {
-            throw new NotImplementedException();
+            try
+            {
+                Process.Start(UpdateDir + "\\" + fileName);
+            }
+            catch (Exception ex)
+            {
+                WriteSoftwareLog(ex);
+            }
         }
 
         public static int DownloadDLLs(string dir)
         {
-            throw new NotImplementedException();
+            string message = string.Empty;
+            int err = DownloadPackage("dll", ProductName, dir, f => IsInFolder(dir, f), ref message);
+            return err == PWGService.ERR_NO_FILE_TO_DOWNLOAD ? 0 : err;
         }
 
+        /// <summary>
+        /// Scarica i protocolli di test che il dispositivo non ha gia' con lo stesso CRC32
+        /// </summary>
         public static int DownloadTestProtocols(string dir, List<s_REPORT> report)
         {
-            throw new NotImplementedException();
+            string message = string.Empty;
+            int err = DownloadPackage("test", ProductName, dir, f => report.Any(r => r.CRC32 == f.CRC32 &&
+                Path.GetFileName(r.FileName).Equals(Path.GetFileName(f.Name), StringComparison.OrdinalIgnoreCase)), ref message);
+            return err == PWGService.ERR_NO_FILE_TO_DOWNLOAD ? 0 : err;
         }
 
+        /// <summary>
+        /// Un protocollo sta nella cartella del suo gruppo di veicoli (es. "BIKE/P001.prt"): e' di un
+        /// veicolo disabilitato quando quel gruppo non e' tra i gruppi abilitati (GroupList)
+        /// </summary>
         public static bool IsProtocolOfDisabledVehicle(string fileName)
         {
-            throw new NotImplementedException();
+            string[] parts = fileName.Split('/', '\\');
+            return parts.Length > 1 &&
+                   Enum.GetValues(typeof(VEHICLE_TYPE)).Cast<VEHICLE_TYPE>().Any(v => Common.GetEnumDefaultValue(v).Equals(parts[0], StringComparison.OrdinalIgnoreCase)) &&
+                   !GroupList.Any(g => g.Equals(parts[0], StringComparison.OrdinalIgnoreCase));
         }
 
+        /// <summary>
+        /// Di liste veicoli serve solo quella del gruppo del dispositivo
+        /// </summary>
         public static bool IsWrongVehicleList(string fileName)
         {
-            throw new NotImplementedException();
+            string name = Path.GetFileName(fileName);
+            return Path.GetExtension(name).Equals(VehicleList.DefaultListFileExt, StringComparison.OrdinalIgnoreCase) &&
+                   !Path.GetFileNameWithoutExtension(name).Equals(VehicleInfo.First(x => x.VehicleType == masterDevice.Info.Contracts).VehiclesFileName,
+                                                                   StringComparison.OrdinalIgnoreCase);
         }
         #endregion
 

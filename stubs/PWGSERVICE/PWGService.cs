@@ -1,5 +1,6 @@
 // Stand-in for the maker's server (PWGSERVICE): a folder named by the "PWGServer" setting. It is
 // online while that folder exists. Its licence calls always refuse; credits answer 0 (unpaid).
+// Everything sent to it is appended to statistics.txt there, one "KIND;field;field" line each.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -61,8 +62,17 @@ namespace PWGSERVICE
         public int GetLicence(string sn, ref string response)
         {
             int err = IsConnected() ? ERR_LICENCE_REFUSED : ERR_NOT_CONNECTED;
+            AppendToStatistics("LICENCE", sn, err.ToString());
             response = ErrorText(err);
             return err;
+        }
+
+        /// <summary>Appends one line to the server's statistics file (nothing while offline)</summary>
+        private void AppendToStatistics(string kind, params string[] fields)
+        {
+            if (IsConnected())
+                File.AppendAllText(Path.Combine(ServerFolder, "statistics.txt"),
+                                   kind + ";" + string.Join(";", fields) + Environment.NewLine);
         }
 
         public string ErrorText(int code)
@@ -71,6 +81,8 @@ namespace PWGSERVICE
             {
                 case ERR_NOT_CONNECTED:
                     return LOC.GetString("IDS_NEED_INTERNET");
+                case ERR_NOT_FOUND:
+                    return LOC.GetString("IDS_FILE_NOT_FOUND");
                 case 160:
                 case 162:
                     return LOC.GetString("IDS_SERVICE_NOT_ALLOWED") + " (" + code + ")";
