@@ -52,6 +52,10 @@ namespace TRANSLATE
 
         private DialogResult ShowMessage(string id, object[] args, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
+            // Un messaggio chiesto da un thread di lavoro viene mostrato dal thread della finestra principale
+            Form main = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+            if (main != null && main.InvokeRequired)
+                return (DialogResult)main.Invoke(new Func<DialogResult>(() => ShowMessage(id, args, buttons, icon)));
             string text = args.Length > 0 ? GetString(id, args) : GetString(id);
             return MessageBox.Show(text, Application.ProductName, buttons, icon);
         }

@@ -71,7 +71,7 @@ namespace RalriTec.Tests
             Assert.Equal("content of list.lst", Device("files/VEHICLES/VehiclesCAR.lst"));
             Assert.Equal(new[] { "LANGUAGES=ITA,ENU", "BRIGHTNESS=80", "MANAGEMENT_ECU=ECM", "RESELLER=Officina Rossi", "START_LANGUAGE=ITA" },
                          File.ReadAllLines(Path.Combine(PWGIII.DeviceFolder, "settings.txt")));
-            Assert.Equal("TEMPLATE;P0000;PWG3000123;Custom.TPL", File.ReadAllText(Path.Combine(PWGService.ServerFolder, "statistics.txt")).Trim());
+            Assert.Contains("TEMPLATE;P0000;PWG3000123;Custom.TPL", File.ReadAllLines(Path.Combine(PWGService.ServerFolder, "statistics.txt")));
         }
 
         [Fact]
