@@ -49,6 +49,23 @@ namespace CommonComponents
                 tn.Parent.Expand();
         }
 
+        /// <summary>
+        /// Ritraduce i testi dei nodi nella lingua corrente
+        /// </summary>
+        public void TranslateNodes()
+        {
+            TranslateNodes(Nodes);
+        }
+
+        private void TranslateNodes(TreeNodeCollection nodes)
+        {
+            foreach (TreeNode tn in nodes)
+            {
+                tn.Text = StaticGlobals.LOC.GetString(((TreeMenuNode)tn.Tag).textIDS);
+                TranslateNodes(tn.Nodes);
+            }
+        }
+
         public void EnableNodes(byte enableFlag)
         {
             enableLevel = enableFlag;

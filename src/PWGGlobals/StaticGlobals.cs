@@ -156,7 +156,7 @@ namespace PWGGlobals
         }
 
         /// <summary>
-        /// Imposta la lingua dell'interfaccia e ritraduce la form principale
+        /// Imposta la lingua dell'interfaccia e ritraduce il menu e la form principale
         /// </summary>
         public static void SetLanguage(string culture)
         {
@@ -164,7 +164,11 @@ namespace PWGGlobals
             {
                 Thread.CurrentThread.CurrentUICulture = string.IsNullOrEmpty(culture) ? CultureInfo.InvariantCulture : new CultureInfo(culture);
                 if (mainForm != null && !mainForm.InvokeRequired)
+                {
+                    foreach (Control tree in mainForm.Controls.Find("treeMenu", false))
+                        ((CommonComponents.TreeMenu)tree).TranslateNodes();
                     mainForm.translateCallBack();
+                }
             }
             catch (Exception ex)
             {
