@@ -285,9 +285,29 @@ namespace PWGGlobals
         #endregion
 
         #region database
+        /// <summary>
+        /// Converte i file .dev sciolti in DBDiffDir: ognuno diventa l'entry NOME.DEV del pacchetto
+        /// .pck che porta i suoi primi sei caratteri, es. ABC12301.dev in ABC123.pck, e viene cancellato
+        /// </summary>
         public static void ForceDatabaseConversion()
         {
-            throw new NotImplementedException();
+            try
+            {
+                foreach (string f in Directory.GetFiles(DBDiffDir, "*.dev"))
+                {
+                    string name = Path.GetFileNameWithoutExtension(f);
+                    using (Ionic.Zip.ZipFile pck = new Ionic.Zip.ZipFile(Path.Combine(DBDiffDir, name.Substring(0, 6) + ".pck")))
+                    {
+                        pck.UpdateEntry(name + ".DEV", File.ReadAllBytes(f));
+                        pck.Save();
+                    }
+                    File.Delete(f);
+                }
+            }
+            catch (Exception ex)
+            {
+                WriteSoftwareLog(ex);
+            }
         }
 
         public static string DefaultVehiclesFileName(string group)

@@ -27,12 +27,14 @@ namespace PWGSERVICE
 
         public void SendLOG(string sn, string source, string text)
         {
-            throw new NotImplementedException();
+            if (IsConnected())
+                System.IO.File.AppendAllText(System.IO.Path.Combine(ServerFolder, "statistics.txt"), "LOG;" + sn + ";" + source + ";" + text + Environment.NewLine);
         }
 
         public void UploadDbDiffStatistics(string owner, string protocol)
         {
-            throw new NotImplementedException();
+            if (IsConnected())
+                System.IO.File.AppendAllText(System.IO.Path.Combine(ServerFolder, "statistics.txt"), "DBDIFF;" + owner + ";" + protocol + Environment.NewLine);
         }
     }
 }
