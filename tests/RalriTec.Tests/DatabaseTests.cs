@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -42,7 +41,7 @@ namespace RalriTec.Tests
             using (ZipFile zip = new ZipFile())
             {
                 for (int i = 0; i < contents.Length; i++)
-                    zip.AddEntry(name + i.ToString("00") + ".DEV", contents[i]);
+                    zip.AddEntry(name + i.ToString("00") + ".DEV", System.Text.Encoding.ASCII.GetBytes(contents[i]));
                 zip.Save(file);
             }
             return file;
@@ -153,6 +152,16 @@ namespace RalriTec.Tests
             OnDevice("BOSCH101.DEV", "b");
             OnDevice("BOSCH200.DEV", "c");
             Open();
+            Harness.Answer = DialogResult.No;
+            try
+            {
+                Click("DataGridDevice", "BOSCH1", "ButtonRemove");
+            }
+            finally
+            {
+                Harness.Answer = DialogResult.Yes;
+            }
+            Assert.True(File.Exists(OnDevice("BOSCH100.DEV")));
             Click("DataGridDevice", "BOSCH1", "ButtonRemove");
             Assert.Contains("Do you want to delete BOSCH1?", Harness.Messages);
             Assert.False(File.Exists(OnDevice("BOSCH100.DEV")) || File.Exists(OnDevice("BOSCH101.DEV")));
