@@ -59,7 +59,7 @@ namespace PWGCOMMAND
             return 0;
         }
 
-        /// <summary>Name (relative to the file tree), CRC32 and length of every file of the device</summary>
+        /// <summary>Every file of the device's tree: path under files/ ('\' separated), CRC32, length</summary>
         public int Download_Report(int dev, ref List<s_REPORT> report)
         {
             if (Connect() == 0)
@@ -71,7 +71,12 @@ namespace PWGCOMMAND
             foreach (string f in Directory.GetFiles(root, "*", SearchOption.AllDirectories))
             {
                 byte[] data = File.ReadAllBytes(f);
-                report.Add(new s_REPORT { FileName = f.Substring(root.Length + 1), CRC32 = (uint)new CRC32().GetCrc32(new MemoryStream(data)), Length = data.Length });
+                report.Add(new s_REPORT
+                {
+                    FileName = f.Substring(root.Length + 1).Replace(Path.DirectorySeparatorChar, '\\'),
+                    CRC32 = unchecked((uint)new CRC32().GetCrc32(new MemoryStream(data))),
+                    Length = data.Length
+                });
             }
             return 0;
         }

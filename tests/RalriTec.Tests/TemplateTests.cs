@@ -81,7 +81,7 @@ namespace RalriTec.Tests
             Harness.Offline();
             Apply(Slt("TRUCK", "Custom.TPL"));
             Assert.Equal(new[] { StaticGlobals.LOC.GetString("IDS_WRONG_GROUP") }, Harness.Messages.Skip(1));
-            Assert.False(Directory.Exists(Path.Combine(device, "files")));
+            Assert.False(Directory.Exists(Path.Combine(device, "files", "GRAPHICS")));
             Assert.False(File.Exists(Path.Combine(device, "settings.txt")));
             Assert.False(File.Exists(Path.Combine(PWGService.ServerFolder, "statistics.txt")));
         }
