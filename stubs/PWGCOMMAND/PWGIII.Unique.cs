@@ -13,14 +13,14 @@ namespace PWGCOMMAND
     {
         /// <summary>Format version written in the header: from 0x0200 the sections are compressed.</summary>
         public const ushort UNIQUE_VERSION = 0x0200;
-        private const int DESC_SIZE = 64;
+        private const int UNIQUE_DESC_SIZE = 64;
 
         private static string UniqueFolder
         {
             get { return Path.Combine(DeviceFolder, "unique"); }
         }
 
-        private static string SectionFile(int id)
+        private static string UniqueSectionFile(int id)
         {
             return Path.Combine(UniqueFolder, id + ".bin");
         }
@@ -56,7 +56,7 @@ namespace PWGCOMMAND
             header[15] = UNIQUE_VERSION & 0xFF;
             for (int i = 0; i < ids.Count; i++)
             {
-                uint length = (uint)new FileInfo(SectionFile(ids[i])).Length;
+                uint length = (uint)new FileInfo(UniqueSectionFile(ids[i])).Length;
                 header[16 + 5 * i] = (byte)ids[i];
                 for (int b = 0; b < 4; b++)
                     header[17 + 5 * i + b] = (byte)(length >> (24 - 8 * b));
@@ -68,23 +68,23 @@ namespace PWGCOMMAND
         {
             if (Connect() == 0)
                 return ERR_DISCONNECTED;
-            if (!File.Exists(SectionFile(id)))
+            if (!File.Exists(UniqueSectionFile(id)))
                 return ERR_FILE_NOT_EXIST;
-            byte[] stored = File.ReadAllBytes(SectionFile(id));
+            byte[] stored = File.ReadAllBytes(UniqueSectionFile(id));
             if (length > stored.Length)
                 return ERR_COMMAND;
             data = stored.Take(length).ToArray();
             return 0;
         }
 
-        /// <summary>The description a section starts with: its first DESC_SIZE bytes, UTF-8 up to the first zero.</summary>
+        /// <summary>The description a section starts with: its first UNIQUE_DESC_SIZE bytes, UTF-8 up to the first zero.</summary>
         public int Read_Description(int dev, int id, ref string description)
         {
             if (Connect() == 0)
                 return ERR_DISCONNECTED;
-            if (!File.Exists(SectionFile(id)))
+            if (!File.Exists(UniqueSectionFile(id)))
                 return ERR_FILE_NOT_EXIST;
-            byte[] b = File.ReadAllBytes(SectionFile(id)).Take(DESC_SIZE).ToArray();
+            byte[] b = File.ReadAllBytes(UniqueSectionFile(id)).Take(UNIQUE_DESC_SIZE).ToArray();
             int end = Array.IndexOf(b, (byte)0);
             description = Encoding.UTF8.GetString(b, 0, end < 0 ? b.Length : end);
             return 0;
@@ -95,8 +95,8 @@ namespace PWGCOMMAND
         {
             if (Connect() == 0)
                 return ERR_DISCONNECTED;
-            if (File.Exists(SectionFile(id)))
-                File.Delete(SectionFile(id));
+            if (File.Exists(UniqueSectionFile(id)))
+                File.Delete(UniqueSectionFile(id));
             return 0;
         }
 
@@ -105,7 +105,7 @@ namespace PWGCOMMAND
             if (Connect() == 0)
                 return ERR_DISCONNECTED;
             Directory.CreateDirectory(UniqueFolder);
-            File.WriteAllBytes(SectionFile(id), data.Take(length).ToArray());
+            File.WriteAllBytes(UniqueSectionFile(id), data.Take(length).ToArray());
             return 0;
         }
     }
