@@ -79,23 +79,11 @@ namespace RalriTec.Tests
             return Path.Combine(PWGIII.DeviceFolder, "files", "DATABASE", name);
         }
 
-        /// <summary>Import through the screen's file dialog, filled and accepted by a timer.</summary>
+        /// <summary>Import through the screen's file dialog, filled and accepted by the harness.</summary>
         private void Import(string file)
         {
-            Timer t = new Timer { Interval = 200 };
-            t.Tick += (s, e) =>
-            {
-                Form d = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().Name == "DialogForm");
-                if (d == null)
-                    return;
-                t.Stop();
-                FileDialog fd = (FileDialog)d.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d);
-                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fd)).Text = file;
-                ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fd)).PerformClick();
-            };
-            t.Start();
+            Harness.Files.Enqueue(file);
             Harness.Field<Button>(form, "ButtonImport").PerformClick();
-            t.Dispose();
         }
 
         [Fact]

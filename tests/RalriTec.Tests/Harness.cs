@@ -24,12 +24,16 @@ namespace RalriTec.Tests
     {
         public static readonly List<string> Messages = new List<string>();
         public static DialogResult Answer = DialogResult.Yes;
-        private static Timer closer;
+        /// <summary>Paths given to the next file dialogs the forms open, in order.</summary>
+        public static readonly Queue<string> Files = new Queue<string>();
+        private static Timer closer, fileDialogs;
 
         static Harness()
         {
             if (SynchronizationContextIsMissing())
                 System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            // Mono's file dialog starts on the desktop folder and refuses a path while it is missing
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
             closer = new Timer { Interval = 100 };
             closer.Tick += (s, e) =>
             {
@@ -40,6 +44,21 @@ namespace RalriTec.Tests
                 }
             };
             closer.Start();
+            // A timer of its own: a file dialog's button may open a message box while its tick runs
+            fileDialogs = new Timer { Interval = 100 };
+            fileDialogs.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(x => x.GetType().Name == "DialogForm" && x.Visible && Files.Count > 0).ToList())
+                {
+                    FileDialog d = (FileDialog)f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                    Field<ComboBox>(d, typeof(FileDialog), "fileNameComboBox").Text = Files.Peek();
+                    Field<Button>(d, typeof(FileDialog), "openSaveButton").PerformClick();
+                    // a dialog that is not ready yet ignores the click: it is filled again at the next tick
+                    if (f.DialogResult != DialogResult.None)
+                        Files.Dequeue();
+                }
+            };
+            fileDialogs.Start();
         }
 
         private static bool SynchronizationContextIsMissing()
@@ -98,7 +117,12 @@ namespace RalriTec.Tests
 
         public static T Field<T>(object o, string name)
         {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+            return Field<T>(o, o.GetType(), name);
+        }
+
+        public static T Field<T>(object o, Type t, string name)
+        {
+            return (T)t.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
         public static TreeMenu Tree(MainForm main)

@@ -42,24 +42,6 @@ namespace RalriTec.Tests
             ((Button)f.Controls.Find(button, true)[0]).PerformClick();
         }
 
-        /// <summary>Answers the next file dialog with the given file name, as the user would</summary>
-        private static void FileDialogAnswer(string fileName)
-        {
-            Timer t = new Timer { Interval = 100 };
-            t.Tick += (s, e) =>
-            {
-                Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().Name == "DialogForm" && x.Visible);
-                if (f == null)
-                    return;
-                t.Dispose();
-                object dialog = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-                Func<string, object> field = n => typeof(FileDialog).GetField(n, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
-                ((ComboBox)field("fileNameComboBox")).Text = fileName;
-                ((Button)field("openSaveButton")).PerformClick();
-            };
-            t.Start();
-        }
-
         private static string Text(string id)
         {
             return StaticGlobals.LOC.GetString(id);
@@ -74,7 +56,7 @@ namespace RalriTec.Tests
             try
             {
                 Form br = Open<BackupRestoreForm>(main);
-                FileDialogAnswer(backup);
+                Harness.Files.Enqueue(backup);
                 Click(br, "buttonBackup");
                 Assert.Contains(Text("IDS_BACKUP_OK"), Harness.Messages);
                 Assert.True(File.Exists(backup));
@@ -86,7 +68,7 @@ namespace RalriTec.Tests
                 Assert.Empty(Directory.GetFiles(Path.Combine(dir, "unique")));
 
                 br = Open<BackupRestoreForm>(main);
-                FileDialogAnswer(backup);
+                Harness.Files.Enqueue(backup);
                 Click(br, "buttonRestore");
                 Assert.Contains(Text("IDS_RESTORE_OK"), Harness.Messages);
                 Assert.Equal(Section, File.ReadAllBytes(Path.Combine(dir, "unique", "0.bin")));
@@ -115,7 +97,7 @@ namespace RalriTec.Tests
                     Assert.Equal(new[] { Text(c.Item2) }, Harness.Messages);
                 }
                 // a file that is no backup image leaves the device as it was
-                FileDialogAnswer(Path.Combine(dir, "settings.txt"));
+                Harness.Files.Enqueue(Path.Combine(dir, "settings.txt"));
                 Click(br, "buttonRestore");
                 Assert.Contains(Text("USB_ERROR_RESTORE"), Harness.Messages);
                 Assert.True(File.Exists(Path.Combine(dir, "unique", "0.bin")));
@@ -172,7 +154,7 @@ namespace RalriTec.Tests
             {
                 Form log = Open<DownloadLogForm>(main);
                 Assert.Equal(Text("IDS_DOWNLOAD_LOG"), Harness.Field<Label>(log, "labelTitle").Text);
-                FileDialogAnswer(saved);
+                Harness.Files.Enqueue(saved);
                 Click(log, "buttonDownload");
                 Assert.Contains("No Internet", File.ReadAllText(saved));
 

@@ -14,29 +14,7 @@ namespace RalriTec.Tests
     /// <summary>The Upload and Download screens on the device's unique, opened inside a MainForm.</summary>
     public class UniqueTests
     {
-        // Paths given to the next file dialogs the forms open, in order.
-        private static readonly Queue<string> Files = new Queue<string>();
-        private static readonly Timer dialogs = new Timer { Interval = 100 };
         private static readonly PWGSTRUCTURE S = new PWGSTRUCTURE();
-
-        static UniqueTests()
-        {
-            dialogs.Tick += (s, e) =>
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(x => x.GetType().Name == "DialogForm" && Files.Count > 0).ToList())
-                {
-                    FileDialog d = (FileDialog)Get(f.GetType(), f, "owner");
-                    ((ComboBox)Get(typeof(FileDialog), d, "fileNameComboBox")).Text = Files.Dequeue();
-                    ((Button)Get(typeof(FileDialog), d, "openSaveButton")).PerformClick();
-                }
-            };
-            dialogs.Start();
-        }
-
-        private static object Get(Type t, object o, string name)
-        {
-            return t.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
 
         private static T C<T>(Form f, string name)
         {
@@ -46,7 +24,7 @@ namespace RalriTec.Tests
         private static void Click(Form f, string button)
         {
             C<Button>(f, button).PerformClick();
-            Harness.Pump(() => Files.Count == 0, 5000);
+            Harness.Pump(() => Harness.Files.Count == 0, 5000);
         }
 
         private static string Msg(string id, params object[] args)
@@ -122,13 +100,13 @@ namespace RalriTec.Tests
             {
                 UploadForm up = Open<UploadForm>(main);
                 Assert.Equal("03L906018PA", C<TextBox>(up, "textBoxCAL").Text);
-                Files.Enqueue(Write(dir, "ecu.ori", ecu));
+                Harness.Files.Enqueue(Write(dir, "ecu.ori", ecu));
                 Click(up, "buttonBrowseORI");
-                Files.Enqueue(Write(dir, "ecu-stage2.bin", ecuMod));
+                Harness.Files.Enqueue(Write(dir, "ecu-stage2.bin", ecuMod));
                 Click(up, "buttonBrowseMOD2");
-                Files.Enqueue(Write(dir, "tcm.ori", tcm));
+                Harness.Files.Enqueue(Write(dir, "tcm.ori", tcm));
                 Click(up, "buttonBrowseORI2");
-                Files.Enqueue(Write(dir, "tcm-stage2.bin", tcmMod));
+                Harness.Files.Enqueue(Write(dir, "tcm-stage2.bin", tcmMod));
                 Click(up, "buttonBrowseMOD1_2");
                 Assert.Equal("tcm-stage2.bin", C<ComboBox>(up, "comboBoxAssociaFile2").Text);
                 Click(up, "EncodeButton");
@@ -148,7 +126,7 @@ namespace RalriTec.Tests
                                                Tuple.Create("buttonSaveORI2", tcm), Tuple.Create("buttonSaveMOD1_2", tcmMod) })
                 {
                     string file = Path.Combine(dir, saved.Item1 + (saved.Item1.Contains("ORI") ? ".ori" : ".bin"));
-                    Files.Enqueue(file);
+                    Harness.Files.Enqueue(file);
                     Click(down, saved.Item1);
                     Assert.Equal(saved.Item2, File.ReadAllBytes(file));
                 }
