@@ -481,7 +481,7 @@ namespace PWGGlobals
             string name = DefaultVehiclesFileName(template.VehicleGroup.ToUpper()) + (custom ? VehicleList.DefaultCustomSuffix : "") + VehicleList.DefaultListFileExt;
             try
             {
-                return PWGIII.Write_File(dev, "VEHICLES", name, File.ReadAllBytes(Path.Combine(tmpDir, template.VehicleList)));
+                return PWGIII.Upload_Dir(dev, "VEHICLES", name, File.ReadAllBytes(Path.Combine(tmpDir, template.VehicleList)), null);
             }
             catch (Exception ex)
             {
@@ -500,7 +500,7 @@ namespace PWGGlobals
                 int ret = 0;
                 foreach (string f in files)
                 {
-                    ret = PWGIII.Write_File(dev, deviceDir, f, File.ReadAllBytes(Path.Combine(tmpDir, f)));
+                    ret = PWGIII.Upload_Dir(dev, deviceDir, f, File.ReadAllBytes(Path.Combine(tmpDir, f)), null);
                     if (ret != 0)
                         break;
                 }
