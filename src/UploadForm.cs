@@ -2179,6 +2179,7 @@ namespace RalriTec
 			else
 			{
 				U.MOD1_TCM.Present          = false;
+				U.DIFF1_TCM.Present         = false;
 			}
 
 			// This must run before the text box is reset, because the combos hold the description
@@ -2220,6 +2221,7 @@ namespace RalriTec
 			else
 			{
 				U.MOD2_TCM.Present          = false;
+				U.DIFF2_TCM.Present         = false;
 			}
 			ComboBoxRemoveItem(textBoxDescMOD2_2.Text);
 			textBoxDescMOD2_2.Text			= StaticGlobals.LOC.GetString("IDS_NOT_PRESENT");

@@ -143,10 +143,27 @@ namespace RalriTec.Tests
         {
             Harness.UseDevice();
             Harness.Offline();
+            string tcmMod = Write(Harness.Temp("files"), "tcm-stage2.bin", Mod(Section(17), 0x300));
             MainForm main = Harness.Start();
             try
             {
+                // a TCM mod stored as a diff beside Stage 1, then deleted again
                 UploadForm up = Open<UploadForm>(main);
+                Harness.Files.Enqueue(tcmMod);
+                Click(up, "buttonBrowseMOD1_2");
+                Click(up, "EncodeButton");
+                Assert.Equal(Msg("IDS_WRITE_OK"), Harness.Messages.Last());
+                Assert.True(File.Exists(Unique((int)SECTION_ID.TCM_DIFF1)));
+                up.Close();
+                up = Open<UploadForm>(main);
+                Click(up, "buttonAnnullaMOD1_2");
+                Click(up, "EncodeButton");
+                Assert.Equal(Msg("IDS_WRITE_OK"), Harness.Messages.Last());
+                Assert.False(File.Exists(Unique((int)SECTION_ID.TCM_DIFF1)));
+                Assert.True(File.Exists(Unique((int)SECTION_ID.ECM_DIFF1)));
+                up.Close();
+
+                up = Open<UploadForm>(main);
                 Assert.Equal("Stage 1", C<TextBox>(up, "textBoxDescMOD1").Text);
                 Click(up, "buttonAnnullaMOD1");
                 Click(up, "EncodeButton");
