@@ -25,8 +25,7 @@ namespace PWGCOMMAND
 
         private static string[] StoredSections()
         {
-            string dir = DeviceFile("unique");
-            return Directory.Exists(dir) ? Directory.GetFiles(dir) : new string[0];
+            return Directory.Exists(UniqueFolder) ? Directory.GetFiles(UniqueFolder) : new string[0];
         }
 
         public int Get_Status(int dev, ref byte status)

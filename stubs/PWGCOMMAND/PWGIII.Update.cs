@@ -34,8 +34,7 @@ namespace PWGCOMMAND
             string cfg = DeviceFile("config.cfg");
             if (File.Exists(cfg))
             {
-                SetIdentity(File.ReadAllLines(cfg).Where(l => l.Contains('='))
-                                .ToDictionary(l => l.Substring(0, l.IndexOf('=')).Trim(), l => l.Substring(l.IndexOf('=') + 1).Trim()));
+                SetIdentity(ReadKeyValues(cfg));
                 File.Delete(cfg);
             }
             WriteLogMessageUnencrypted(dev, "Boot");

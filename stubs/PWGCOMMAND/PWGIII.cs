@@ -90,11 +90,16 @@ namespace PWGCOMMAND
             return Path.Combine(DeviceFolder, name);
         }
 
-        /// <summary>The identity file: one "KEY=value" line each</summary>
+        /// <summary>A file of one "KEY=value" line each</summary>
+        private static Dictionary<string, string> ReadKeyValues(string file)
+        {
+            return File.ReadAllLines(file).Where(l => l.Contains('='))
+                       .ToDictionary(l => l.Substring(0, l.IndexOf('=')).Trim(), l => l.Substring(l.IndexOf('=') + 1).Trim());
+        }
+
         private static Dictionary<string, string> ReadIdentity()
         {
-            return File.ReadAllLines(DeviceFile("identity.txt")).Where(l => l.Contains('='))
-                       .ToDictionary(l => l.Substring(0, l.IndexOf('=')).Trim(), l => l.Substring(l.IndexOf('=') + 1).Trim());
+            return ReadKeyValues(DeviceFile("identity.txt"));
         }
 
         public void SetTranslate(Translate loc)

@@ -15,7 +15,7 @@ namespace PWGSERVICE
         {
             if (!IsConnected())
                 return ERR_NOT_CONNECTED;
-            File.AppendAllText(Path.Combine(ServerFolder, "statistics.txt"), "STAT;" + owner + ";" + ecuId + Environment.NewLine);
+            AppendToStatistics("STAT", owner, ecuId);
             return 0;
         }
 
@@ -58,20 +58,17 @@ namespace PWGSERVICE
 
         public void UploadTemplateName(string owner, string sn, string file)
         {
-            if (IsConnected())
-                System.IO.File.AppendAllText(System.IO.Path.Combine(ServerFolder, "statistics.txt"), "TEMPLATE;" + owner + ";" + sn + ";" + file + Environment.NewLine);
+            AppendToStatistics("TEMPLATE", owner, sn, file);
         }
 
         public void SendLOG(string sn, string source, string text)
         {
-            if (IsConnected())
-                System.IO.File.AppendAllText(System.IO.Path.Combine(ServerFolder, "statistics.txt"), "LOG;" + sn + ";" + source + ";" + text + Environment.NewLine);
+            AppendToStatistics("LOG", sn, source, text);
         }
 
         public void UploadDbDiffStatistics(string owner, string protocol)
         {
-            if (IsConnected())
-                System.IO.File.AppendAllText(System.IO.Path.Combine(ServerFolder, "statistics.txt"), "DBDIFF;" + owner + ";" + protocol + Environment.NewLine);
+            AppendToStatistics("DBDIFF", owner, protocol);
         }
     }
 }
