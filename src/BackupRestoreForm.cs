@@ -143,6 +143,12 @@ namespace RalriTec
             catch (Exception ex)
             {
                 StaticGlobals.WriteSoftwareLog(ex);
+                Cursor.Current = Cursors.Default;
+                StaticGlobals.LOC.ErrorMessage("USB_ERROR_BACKUP");
+                this.buttonBackup.Enabled = true;
+                this.buttonRestore.Enabled = true;
+                StaticGlobals.ResetTreeMenu();
+                StaticGlobals.DisplayStatus("IDS_READY");
             }
         }
 
@@ -180,6 +186,12 @@ namespace RalriTec
             catch (Exception ex)
             {
                 StaticGlobals.WriteSoftwareLog(ex);
+                Cursor.Current = Cursors.Default;
+                StaticGlobals.LOC.ErrorMessage("USB_ERROR_RESTORE");
+                this.buttonBackup.Enabled = true;
+                this.buttonRestore.Enabled = true;
+                StaticGlobals.ResetTreeMenu();
+                StaticGlobals.DisplayStatus("IDS_READY");
             }
         }
 

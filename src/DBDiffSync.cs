@@ -174,6 +174,7 @@ namespace RalriTec
                             crc = StaticGlobals.Common.ExtractZipEntry(pck, s, mem);
                             if (crc < 0)
                             {
+                                pck.Dispose();
                                 return crc;
                             }
 
@@ -202,6 +203,7 @@ namespace RalriTec
 
                             fileInPck++;
                         }
+                        pck.Dispose();
 
                         // Only the first local .pck whose first six characters match is compared;
                         // other packs with the same prefix are ignored.
@@ -403,6 +405,7 @@ namespace RalriTec
 
                         if (StaticGlobals.Common.ExtractZipEntry(Pck, x.FileName, mem) < 0)
                         {
+                            Pck.Dispose();
                             goto END;
                         }
 
@@ -416,10 +419,12 @@ namespace RalriTec
                             int ret = StaticGlobals.PWGIII.Upload_Dir(0, DataBaseDir, x.FileName, mem.ToArray(), null);
                             if (ret != 0)
                             {
+                                Pck.Dispose();
                                 goto END;
                             }
                         }
                     }
+                    Pck.Dispose();
                 }
             }
 
@@ -532,6 +537,7 @@ namespace RalriTec
             // The local copy is always named after the first six characters of the first entry
             // plus ".pck", so the prefix matching in the sync and listing code finds it.
             string proto = SrcZip.Entries.ElementAt(0).FileName.Substring(0, 6);
+            SrcZip.Dispose();
             if (!Path.GetFileNameWithoutExtension(DestFileName).Equals(proto))
             {
                 DestFileName = Path.Combine(StaticGlobals.DBDiffDir, proto+".pck");
@@ -618,6 +624,8 @@ namespace RalriTec
                                 {
                                     // The first entry that cannot be extracted abandons the whole
                                     // sync; nothing queued in dbs is sent.
+                                    pck.Dispose();
+                                    StaticGlobals.progressForm.Hide();
                                     StaticGlobals.EnableTreeMenu(0x01);
                                     ButtonSync.Enabled = true;
                                     ButtonImport.Enabled = true;
@@ -643,6 +651,7 @@ namespace RalriTec
 
                                     if (StaticGlobals.Common.ExtractZipEntry(pck, fileName, mem) < 0)
                                     {
+                                        pck.Dispose();
                                         goto END;
                                     }
 
@@ -660,6 +669,7 @@ namespace RalriTec
                                         int ret = StaticGlobals.PWGIII.Upload_Dir(0, DataBaseDir, fileName, mem.ToArray(), null);
                                         if (ret != 0)
                                         {
+                                            pck.Dispose();
                                             goto END;
                                         }
                                     }
@@ -674,6 +684,7 @@ namespace RalriTec
                                 mem.Flush();
                                 fileInPack++;
                             }
+                            pck.Dispose();
 
                             break;
                         }
@@ -712,6 +723,12 @@ namespace RalriTec
             catch (Exception ex)
             {
                 StaticGlobals.WriteSoftwareLog(ex);
+                StaticGlobals.LOC.ErrorMessage("IDS_SYNC_ERROR");
+                Cursor.Current = Cursors.Default;
+                StaticGlobals.progressForm.Hide();
+                ButtonSync.Enabled = true;
+                ButtonImport.Enabled = true;
+                StaticGlobals.EnableTreeMenu(0x01);
             }
         }
         /// <summary>
@@ -773,8 +790,8 @@ namespace RalriTec
 
         /// <summary>
         /// Copies files to the device through its mass-storage drive, all in one session. Returns 0
-        /// on success, the device error code on the FAILED path and 1 on an exception. It blocks
-        /// the UI thread with Thread.Sleep throughout.
+        /// on success, the device error code on the FAILED path and 1 on a timeout or an
+        /// exception. It blocks the UI thread with Thread.Sleep throughout.
         /// </summary>
         int UploadFileOnDevice(int size, Dictionary<string, byte[]> files)
         {
@@ -863,6 +880,7 @@ namespace RalriTec
                 {
                     StaticGlobals.PWGService.SendLOG(Serial,"DBDiff","Errore: tout o mass storage not found " + Serial);
                     StaticGlobals.LOC.ErrorMessage(StaticGlobals.LOC.GetString("IDS_RESTART_HID_KO_RESTART_APP"));
+                    ret = 1;
                     goto END;
                 }
 
@@ -940,7 +958,7 @@ namespace RalriTec
 
                     // Timeout works in 90-tick steps: each time TIMER_bar reaches 90 it is added
                     // to timeout and reset, so the second step brings timeout to 180 and aborts.
-                    // With the 1000 ms timer interval that is about 180 s.
+                    // With one tick a second that is about 180 s.
                     if (TIMER_bar >= 90)
                     {
                         timeout += TIMER_bar;
@@ -951,11 +969,17 @@ namespace RalriTec
                     {
                         StaticGlobals.PWGService.SendLOG(Serial,"DBDiff","Errore: tout copy file " + Serial);
                         StaticGlobals.LOC.ErrorMessage(StaticGlobals.LOC.GetString("IDS_RESTART_HID_KO_RESTART_APP"));
+                        ret = 1;
                         goto END;
                     }
 
                     checkforconnection = TIMER_bar;
                     ProgressMessageTest(PROGRESS_MESSAGE.INCREMENT, checkforconnection);
+
+                    // ProgressTimer cannot tick while this loop holds the UI thread, so each pass
+                    // waits a second and counts that tick itself.
+                    Thread.Sleep(1000);
+                    TIMER_bar++;
                 }
 
                 StaticGlobals.PWGService.SendLOG(Serial,"DBDiff","Restart Hid " + Serial);

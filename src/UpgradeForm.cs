@@ -52,6 +52,7 @@ namespace RalriTec
                 this.textBoxTemplateName.Text = StaticGlobals.Common.FileNameEllipsis(this.templateFileName);
                 this.buttonStart.Enabled = true;
             }
+            open.Dispose();
         }
 
         /// <summary>
@@ -108,10 +109,9 @@ namespace RalriTec
                 }
 
                 String[] filePaths = null;
+                zip.Dispose();
                 if (Extracted)
                 {
-                    zip.Dispose();
-
                     filePaths = Directory.GetFiles(TmpPath, "*.TPL");
                 }
 
@@ -129,7 +129,7 @@ namespace RalriTec
 
                     // Maps the device's contract to a vehicle entry by its enum description, then
                     // takes that entry's group. If no entry matches, First throws and the catch
-                    // below only logs it.
+                    // below reports the update as failed.
                     string AlreadyConfiguredVehicle = StaticGlobals.Common.GetEnumDescriptionFromValue(StaticGlobals.masterDevice.Info.Contracts);
                     string AlreadyConfiguredVehicleGroup = StaticGlobals.Common.GetEnumDefaultValue(StaticGlobals.VehicleInfo.First(x => StaticGlobals.Common.GetEnumDescriptionFromValue(x.VehicleType).Equals(AlreadyConfiguredVehicle)).VehicleGroup);
 
@@ -206,6 +206,12 @@ namespace RalriTec
             catch (Exception ex)
             {
                 StaticGlobals.WriteSoftwareLog(ex);
+                StaticGlobals.progressForm.Hide();
+                StaticGlobals.LOC.ErrorMessage("IDS_UPGRADE_WRONG");
+                StaticGlobals.DisplayStatus("IDS_READY");
+                this.buttonBrowseTemplate.Enabled = true;
+                this.buttonStart.Enabled = true;
+                StaticGlobals.ResetTreeMenu();
             }
         }
 

@@ -106,13 +106,14 @@ namespace PWGCOMMAND
 
         /// <summary>
         /// result 0 while the device is in mass storage (or gone), 1 on USB. An end file of the
-        /// session end alone on the drive ends mass storage: the device is back on USB.
+        /// session end, the only file left on the drive, ends mass storage: the device is back on USB.
         /// </summary>
         public void USB_CONNECT(ref int result)
         {
             string mass = DeviceFile("mass");
             string end = Path.Combine(mass, "end.txt");
-            if (Directory.Exists(mass) && File.Exists(end) && File.ReadAllLines(end).Length == 1)
+            if (Directory.Exists(mass) && File.Exists(end) && File.ReadAllLines(end).Length == 1 &&
+                Directory.GetFiles(mass, "*", SearchOption.AllDirectories).Length == 1)
                 Directory.Delete(mass, true);
             result = Directory.Exists(mass) ? 0 : Connect();
         }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Ionic.Zip;
 using PWGCOMMAND;
@@ -130,6 +131,14 @@ namespace RalriTec.Tests
             Harness.Field<Button>(form, "ButtonSync").PerformClick();
             Assert.Equal("b", File.ReadAllText(OnDevice("BOSCH101.DEV")));
             Assert.Equal(new[] { "BOSCH1=Yes" }, Rows("DataGridDevice"));
+
+            // a sync that fails (the database folder is gone) is reported and gives the screen back
+            Directory.Delete(db, true);
+            Harness.Messages.Clear();
+            Harness.Field<Button>(form, "ButtonSync").PerformClick();
+            Assert.Equal(new[] { StaticGlobals.LOC.GetString("IDS_SYNC"), StaticGlobals.LOC.GetString("IDS_SYNC_ERROR") }, Harness.Messages);
+            Assert.True(Harness.Field<Button>(form, "ButtonSync").Enabled);
+            Assert.False(StaticGlobals.progressForm.Visible);
         }
 
         [Fact]
@@ -167,6 +176,26 @@ namespace RalriTec.Tests
             Assert.Equal("197", File.ReadAllText(Path.Combine(PWGIII.DeviceFolder, "protocol.bin")));
             Assert.Contains("LOG;PWG3000123;DBDiff;DownloadFile Ok!", File.ReadAllText(Path.Combine(PWGService.ServerFolder, "statistics.txt")));
             Assert.Equal(new[] { "VAG210=Yes" }, Rows("DataGridDevice"));
+
+            // a file left on the drive keeps the device in mass storage: the wait for it ends
+            // with the error after some 180 s (the file goes after 260 s, so a wait with no end fails here)
+            string mass = Path.Combine(PWGIII.DeviceFolder, "mass"), left = Path.Combine(mass, "notes.txt");
+            ManualResetEvent done = new ManualResetEvent(false);
+            Thread drive = new Thread(() =>
+            {
+                while (!Directory.Exists(mass))
+                    Thread.Sleep(50);
+                File.WriteAllText(left, "notes");
+                done.WaitOne(260000);
+                File.Delete(left);
+            });
+            drive.Start();
+            Harness.Messages.Clear();
+            Click("DataGridFiles", "VAG210", "ButtonAdd");
+            done.Set();
+            drive.Join();
+            Assert.Contains(StaticGlobals.LOC.GetString("IDS_RESTART_HID_KO_RESTART_APP"), Harness.Messages);
+            Assert.Contains("LOG;PWG3000123;DBDiff;Errore: tout copy file", File.ReadAllText(Path.Combine(PWGService.ServerFolder, "statistics.txt")));
         }
 
         [Fact]

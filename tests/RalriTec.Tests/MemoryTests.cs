@@ -74,6 +74,14 @@ namespace RalriTec.Tests
                 Assert.Equal(Section, File.ReadAllBytes(Path.Combine(dir, "unique", "0.bin")));
                 Assert.Equal("db", File.ReadAllText(Path.Combine(dir, "files", "DATABASE", "a.dbd")));
                 Assert.Equal("BRIGHTNESS=5", File.ReadAllText(Path.Combine(dir, "settings.txt")));
+
+                // a backup that cannot be written where it was saved is reported and gives the screen back
+                Harness.Messages.Clear();
+                Harness.Files.Enqueue("/proc/device.bak");
+                Click(br, "buttonBackup");
+                Assert.Equal(new[] { Text("IDS_BACKUP_OK"), Text("USB_ERROR_BACKUP") }, Harness.Messages);
+                Assert.True(Harness.Field<Button>(br, "buttonRestore").Enabled);
+                Assert.Equal(Text("IDS_READY"), Harness.Status(main));
             }
             finally
             {

@@ -87,12 +87,15 @@ namespace RalriTec.Tests
         }
 
         [Fact]
-        public void ArchiveWithTwoTemplatesIsRefusedAndLeavesNothingBehind()
+        public void WrongArchivesAreRefusedAndLeaveNothingBehind()
         {
             Harness.UseDevice();
             Harness.Offline();
-            Apply(Slt("CAR", "A.TPL", "B.TPL"), Slt("CAR", "Custom.TPL"));
-            Assert.Equal(new[] { StaticGlobals.LOC.GetString("IDS_UPGRADE_WRONG"), StaticGlobals.LOC.GetString("IDS_UPGRADE_OK") },
+            // and a file that is no archive at all
+            string notAnArchive = Path.Combine(Harness.Temp("slt"), "Broken.SLT");
+            File.WriteAllText(notAnArchive, "not an archive");
+            Apply(Slt("CAR", "A.TPL", "B.TPL"), notAnArchive, Slt("CAR", "Custom.TPL"));
+            Assert.Equal(new[] { StaticGlobals.LOC.GetString("IDS_UPGRADE_WRONG"), StaticGlobals.LOC.GetString("IDS_UPGRADE_WRONG"), StaticGlobals.LOC.GetString("IDS_UPGRADE_OK") },
                          Harness.Messages.Where((m, i) => i % 2 == 1));
         }
     }
