@@ -236,7 +236,7 @@ namespace RalriTec {
 
         #region funzioni_menu
         /// <summary>
-        /// Alla selezione di un nodo della TreeMenu, nasconde le form child
+        /// Alla selezione di un nodo della TreeMenu, chiude le form child
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
@@ -244,7 +244,7 @@ namespace RalriTec {
             if (e.Cancel)
                 return;
             foreach (Form f in this.MdiChildren)
-                f.Hide();
+                f.Close();
         }
 
         /// <summary>
@@ -452,6 +452,7 @@ namespace RalriTec {
                                             if (MessageBox.Show(StaticGlobals.LOC.GetString("IDS_NEED_REGISTRATION_SSO"), "RalriTec", MessageBoxButtons.OKCancel) == DialogResult.OK) {
                                                     Process.Start($"https://dashboard.devicevendor.example/authentication?token={tkn}&deviceType=PWG3");
                                                     Application.Exit();
+                                                    return;
                                                 }
                                         }
                                             }
@@ -835,7 +836,8 @@ namespace RalriTec {
                                     // still returned 230.
                                     if (!retryEnded)
                                         StaticGlobals.progressForm.SetMessage(response);
-                                } else {
+                                }
+                                if (err == 0) {
                                     err = StaticGlobals.CreateCustomVehicleList();
                                     if (err != 0) {
                                         StaticGlobals.LOC.ErrorMessage(StaticGlobals.PWGIII.ErrorText(err));

@@ -397,9 +397,7 @@ namespace RalriTec
 
                         // ==== DownloadUniqueInfo, CarData ====
                         r = StaticGlobals.PWGIII.DownloadSection(0, (int)SECTION_ID.TCM_DATA, DataSize, ref mBuffer2);
-                        // A failed transmission data read is tolerated when engine data is
-                        // present. Execution then carries on with whatever mBuffer2 holds.
-                        if (r != 0 && !U.DATA.Present) goto MY_EXIT3;
+                        if (r != 0) goto MY_EXIT3;
                         if (Compressed)
                         {
                             r = U.GenericDecompress(ref mBuffer2); if (r != 0) goto MY_EXIT3;
@@ -1052,7 +1050,7 @@ namespace RalriTec
                                 {
                                     case 1: goto MY_EXIT2;
                                     case 4: goto MY_EXIT5;
-                                    case 2: goto MY_EXIT3;
+                                    case 2: StaticGlobals.LOC.ErrorMessage("U_FILE_ERROR_DECOMPRESS"); goto MY_EXIT4;
                                     case 3: goto MY_EXIT4;
                                     default:
                                         U.BufferToORI(original, 0, (uint)original.Length, ref U.ORI);
@@ -1089,7 +1087,7 @@ namespace RalriTec
                                 {
                                     case 1: goto MY_EXIT2;
                                     case 4: goto MY_EXIT5;
-                                    case 2: goto MY_EXIT3;
+                                    case 2: StaticGlobals.LOC.ErrorMessage("U_FILE_ERROR_DECOMPRESS"); goto MY_EXIT4;
                                     case 3: goto MY_EXIT4;
                                     default:
                                         U.BufferToORI(original, 0, (uint)original.Length, ref U.ORI_TCM);
@@ -1572,14 +1570,6 @@ namespace RalriTec
 			OpenFileDialog dlg = new OpenFileDialog();
 			if (dlg.ShowDialog() == DialogResult.OK)
 			{
-				NomeMod = textBoxDescMOD1_2.Text;
-
-				//if is present a file remove it
-				if (NomeMod != "" && NomeMod != "NON PRESENTE")
-				{
-					ComboBoxRemoveItem(NomeMod);
-				}
-
                 // open file
                 buffer = File.ReadAllBytes(dlg.FileName);
 
@@ -1593,6 +1583,14 @@ namespace RalriTec
                 // verify new mod file
                 if (VerifyModForUpload(buffer, Path.GetFileNameWithoutExtension(dlg.FileName), EcuMotore) != 0)
                        return;
+
+				NomeMod = textBoxDescMOD1_2.Text;
+
+				//if is present a file remove it
+				if (NomeMod != "" && NomeMod != "NON PRESENTE")
+				{
+					ComboBoxRemoveItem(NomeMod);
+				}
 
 				// Assign data file 
 				U.AssignSection((SECTION_ID)SECTION_ID.TCM_MOD1, buffer, Path.GetFileName(dlg.FileName));
@@ -1643,14 +1641,6 @@ namespace RalriTec
 			OpenFileDialog dlg = new OpenFileDialog();
 			if (dlg.ShowDialog() == DialogResult.OK)
 			{
-				NomeMod = textBoxDescMOD2_2.Text;
-
-				//if is present a file remove it
-				if (NomeMod != "" && NomeMod != "NON PRESENTE")
-				{
-					ComboBoxRemoveItem(NomeMod);
-				}
-
                 // open file
                 buffer = File.ReadAllBytes(dlg.FileName);
 
@@ -1664,6 +1654,14 @@ namespace RalriTec
                 // verify new mod file
                 if (VerifyModForUpload(buffer, Path.GetFileNameWithoutExtension(dlg.FileName), EcuMotore) != 0)
                     return;
+
+				NomeMod = textBoxDescMOD2_2.Text;
+
+				//if is present a file remove it
+				if (NomeMod != "" && NomeMod != "NON PRESENTE")
+				{
+					ComboBoxRemoveItem(NomeMod);
+				}
 
 				// Assign data file 
 				U.AssignSection((SECTION_ID)SECTION_ID.TCM_MOD2, buffer, Path.GetFileName(dlg.FileName));
@@ -2742,6 +2740,7 @@ namespace RalriTec
 
 			if(r != 0)
 			{
+				StaticGlobals.PWGIII.Close_Unique(0);
 				StaticGlobals.LOC.ErrorMessage("IDS_COMM_ERROR", r);
 			}
 			else
@@ -3126,7 +3125,7 @@ namespace RalriTec
 			{
 				m = new MemoryStream();
 				r = StaticGlobals.Common.ExtractZipEntry(z, e.FileName, m);
-				if (r < 0) return 2;
+				if (r < 0) { z.Dispose(); return 2; }
 			}
 
             z.Dispose();

@@ -637,9 +637,9 @@ namespace RalriTec
                         }
                         #endregion
 
-                        //Call PWGBackupService to Upload "Statistics" IF Modifieds DISABLED
-                        if ((buttonSaveMOD1.Enabled == false && buttonSaveMOD2.Enabled == false && buttonSaveMOD3.Enabled == false && buttonSaveMOD4.Enabled == false && buttonSaveMOD5.Enabled == false)
-                            || (buttonSaveMOD1_2.Enabled == false && buttonSaveMOD2_2.Enabled == false))
+                        //Call PWGBackupService to Upload "Statistics" IF Modifieds DISABLED (of a unit that is present)
+                        if ((ECU && buttonSaveMOD1.Enabled == false && buttonSaveMOD2.Enabled == false && buttonSaveMOD3.Enabled == false && buttonSaveMOD4.Enabled == false && buttonSaveMOD5.Enabled == false)
+                            || (TCM && buttonSaveMOD1_2.Enabled == false && buttonSaveMOD2_2.Enabled == false))
                         {
                             string signature = string.Empty;
                             e = PWGGlobals.StaticGlobals.MakeSignature(0, ref signature);
@@ -697,7 +697,7 @@ namespace RalriTec
                                             PWGGlobals.StaticGlobals.LOC.ErrorMessage(PWGGlobals.StaticGlobals.PWGService.ErrorText(e));
                                             break;
                                         case 2:
-                                            PWGGlobals.StaticGlobals.LOC.ErrorMessage(PWGGlobals.StaticGlobals.PWGIII.ErrorText(e));
+                                            PWGGlobals.StaticGlobals.LOC.ErrorMessage("U_FILE_ERROR_DECOMPRESS");
                                             break;
                                         case 3:
                                             break;
@@ -723,7 +723,7 @@ namespace RalriTec
                                             PWGGlobals.StaticGlobals.LOC.ErrorMessage(PWGGlobals.StaticGlobals.PWGService.ErrorText(e));
                                             break;
                                         case 2:
-                                            PWGGlobals.StaticGlobals.LOC.ErrorMessage(PWGGlobals.StaticGlobals.PWGIII.ErrorText(e));
+                                            PWGGlobals.StaticGlobals.LOC.ErrorMessage("U_FILE_ERROR_DECOMPRESS");
                                             break;
                                         case 3:
                                             break;
@@ -1236,8 +1236,8 @@ namespace RalriTec
             {
                 outputStream = new MemoryStream();
                 e = PWGGlobals.StaticGlobals.Common.ExtractZipEntry(zip, zipEntry.FileName, outputStream);
-                // Returning here leaves the zip open and the temporary folder in place.
-                if (e < 0) return 2;
+                // Returning here leaves the temporary folder in place.
+                if (e < 0) { zip.Dispose(); return 2; }
             }
             zip.Dispose();
 

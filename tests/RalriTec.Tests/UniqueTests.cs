@@ -131,6 +131,14 @@ namespace RalriTec.Tests
                     Assert.Equal(saved.Item2, File.ReadAllBytes(file));
                 }
                 Assert.Empty(Harness.Messages);
+                down.Close();
+
+                // with the ECU unit alone, its modified file keeps the statistics (and their signature) back
+                foreach (string name in Enum.GetNames(typeof(SECTION_ID)).Where(n => n.StartsWith("TCM_") || n == "ASSOCIATE"))
+                    File.Delete(Unique(Convert.ToInt32(Enum.Parse(typeof(SECTION_ID), name))));
+                down = Open<DownloadForm>(main);
+                Assert.Empty(Harness.Messages);
+                Assert.True(C<Button>(down, "buttonSaveMOD2").Enabled);
             }
             finally
             {
