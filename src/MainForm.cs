@@ -418,8 +418,7 @@ namespace RalriTec {
                                 StaticGlobals.PWGService.SetProductID(StaticGlobals.masterDevice.Info.SN);
                                 if (isConnected) {
                                     StaticGlobals.PWGIII.WriteLogMessage(0, "Internet OK");
-                                    string ConnKey = string.Format("IP: {0}", StaticGlobals.PWGService.GetIpAdress());
-                                    StaticGlobals.PWGIII.WriteLogMessage(0, ConnKey);
+                                    StaticGlobals.PWGIII.WriteLogMessage(0, string.Format("IP: {0}", StaticGlobals.PWGService.GetIpAdress()));
                                 } else
                                     StaticGlobals.PWGIII.WriteLogMessage(0, "No Internet");
                                 StaticGlobals.progressForm.SetMessage(StaticGlobals.LOC.GetString("IDS_IDENTIFIED"));
@@ -443,14 +442,14 @@ namespace RalriTec {
                                     StaticGlobals.PWGService.UploadSwFmwStatistics(swVersionNumber, swVersion);
                                 }
                                 if (isConnected) {
-                                    string tkn = string.Empty;
+                                    string token = string.Empty;
                                     // An unregistered device with a token can open the
                                     // registration page, after which the application exits. With
                                     // no token, or on Cancel, startup continues.
-                                    if (!StaticGlobals.PWGService.IsUserRegistered(StaticGlobals.masterDevice.Info.SN, ref tkn, "RalriTec") ) {
-                                        if (tkn != string.Empty) {
+                                    if (!StaticGlobals.PWGService.IsUserRegistered(StaticGlobals.masterDevice.Info.SN, ref token, "RalriTec") ) {
+                                        if (token != string.Empty) {
                                             if (MessageBox.Show(StaticGlobals.LOC.GetString("IDS_NEED_REGISTRATION_SSO"), "RalriTec", MessageBoxButtons.OKCancel) == DialogResult.OK) {
-                                                    Process.Start($"https://dashboard.devicevendor.example/authentication?token={tkn}&deviceType=PWG3");
+                                                    Process.Start($"https://dashboard.devicevendor.example/authentication?token={token}&deviceType=PWG3");
                                                     Application.Exit();
                                                     return;
                                                 }
@@ -460,7 +459,7 @@ namespace RalriTec {
                                 if (!SkipUpdate) {
                                     #region add_vehicle_node
                                     if (TheApp.CreateVehiclesNode) {
-                                        treeMenu.AddNode(new TreeMenuNode(vehiclesParentNode, "ROOT", "IDS_VEHICLES", 0, 255));
+                                        treeMenu.AddNode(new TreeMenuNode(vehiclesParentNode, rootNode, "IDS_VEHICLES", 0, 255));
                                         // VehicleInfo must contain an entry whose VehicleType
                                         // equals the device Contracts value; First throws
                                         // otherwise.
