@@ -133,7 +133,7 @@ namespace RalriTec
                 DeviceFiles data = new DeviceFiles();
                 data.FileName = Path.GetFileName(x.FileName);
                 data.Crc32 = (int)x.CRC32;
-                data.Size = (int)x.Length;
+                data.Size = x.Length;
                 FilesOnDevices.Add(data);
             }
 
@@ -157,7 +157,7 @@ namespace RalriTec
                         ZipFile pck = new ZipFile(Path.Combine(StaticGlobals.DBDiffDir, pckFile.Name));
 
                         zipEntries = pck.Count();
-                        int crc = 0;     
+                        int entryIndex = 0;     
                         int zipcounter = 0; 
                         // Entries are checked in index order under the name prefix + two-digit
                         // index + ".DEV". For example, pack ABC123 with 3 entries expects
@@ -166,22 +166,22 @@ namespace RalriTec
                         {
                             MemoryStream mem = new MemoryStream();
 
-                            string s="" + pckName + fileInPck.ToString("00")+".DEV";
+                            string fileName=pckName + fileInPck.ToString("00")+".DEV";
 
                             // The result is used below as the entry index into pck. A negative
                             // result ends the whole refresh: rows added so far stay and the memory
                             // bar is not updated.
-                            crc = StaticGlobals.Common.ExtractZipEntry(pck, s, mem);
-                            if (crc < 0)
+                            entryIndex = StaticGlobals.Common.ExtractZipEntry(pck, fileName, mem);
+                            if (entryIndex < 0)
                             {
                                 pck.Dispose();
-                                return crc;
+                                return entryIndex;
                             }
 
                             int devCrc = 0;
                             foreach (var x in FilesOnDevices)
                             {
-                                if (x.FileName == s)
+                                if (x.FileName == fileName)
                                 {
                                     devCrc = x.Crc32;
                                     break;
@@ -191,7 +191,7 @@ namespace RalriTec
                             // A file missing from the device leaves devCrc at 0, so it normally
                             // counts as out of sync. The first mismatch marks the whole pack as
                             // not synced.
-                            if (pck[crc].Crc == devCrc)
+                            if (pck[entryIndex].Crc == devCrc)
                             {
                                 sync = StaticGlobals.LOC.GetString("IDS_SYNC_YES");
                             }
@@ -267,7 +267,7 @@ namespace RalriTec
 
             foreach (DataGridViewRow row in DataGridFiles.SelectedRows)
             {
-                string FileName = row.Cells[0].Value.ToString();
+                string FileName = row.Cells[(int)DiskDataGridColumns.Name].Value.ToString();
                 // Each grid row has a PackOnDisk entry with the same name, since ReadFileOnDisk
                 // fills both together.
                 SelectedFilesTotalSize += PackOnDisk.First(x => x.FileName.Equals(FileName, StringComparison.OrdinalIgnoreCase)).Size;
@@ -349,7 +349,7 @@ namespace RalriTec
             int counter=0;                        
             string DbDiff = Path.GetFileNameWithoutExtension(FileName).Substring(0, 6);
 
-            List<PWGVEHICLELIST.s_VEHICLE> vehicleList = new List<PWGVEHICLELIST.s_VEHICLE>(VehicleFileList.Vehicles.Where(x => x.DBDiff.Equals(DbDiff) || x.CambioDBDiff.Equals(DbDiff)).Select(x => x));
+            List<PWGVEHICLELIST.s_VEHICLE> vehicleList = new List<PWGVEHICLELIST.s_VEHICLE>(VehicleFileList.Vehicles.Where(x => x.DBDiff.Equals(DbDiff) || x.CambioDBDiff.Equals(DbDiff)));
 
             string[] lines = new string[vehicleList.Count];
 
@@ -385,7 +385,7 @@ namespace RalriTec
             foreach (DataGridViewRow row in DataGridFiles.SelectedRows)
             {
                 // Overwrite is asked only if some device file starts with this pack name.
-                string DatabaseName = row.Cells[0].Value.ToString();
+                string DatabaseName = row.Cells[(int)DiskDataGridColumns.Name].Value.ToString();
                 // Protocol is characters 4 to 6 of the pack name, e.g. ABC123 gives 123.
                 string protocol = DatabaseName.Substring(3, 3);
 
@@ -461,7 +461,7 @@ namespace RalriTec
 
             foreach (DataGridViewRow row in DataGridDevice.SelectedRows)
             {
-                string DatabaseName = row.Cells[0].Value.ToString();
+                string DatabaseName = row.Cells[(int)DeviceDataGridColumns.Name].Value.ToString();
 
                 if (StaticGlobals.LOC.QuestionMessage(StaticGlobals.LOC.GetString("IDS_CONFIRM_DELETE_FILE", DatabaseName)) == DialogResult.Yes)
                 {
@@ -597,7 +597,7 @@ namespace RalriTec
                 // PC has to be sent with Add.
                 foreach (DataGridViewRow row in DataGridDevice.Rows)
                 {
-                    string pckToSend = row.Cells[0].Value.ToString();
+                    string pckToSend = row.Cells[(int)DeviceDataGridColumns.Name].Value.ToString();
 
                     string protocol = pckToSend.Substring(3, 3);
 
@@ -611,16 +611,16 @@ namespace RalriTec
                             pck = new ZipFile(Path.Combine(StaticGlobals.DBDiffDir,pckFile.Name));
                             
                             zipEntries = pck.Count();
-                            int crc = 0;
+                            int entryIndex = 0;
                             int zipcounter = 0;
                             while (zipcounter++ < zipEntries)
                             {
                                 mem = new MemoryStream();
 
-                                string fileName="" + pckToSend + fileInPack.ToString("00")+".DEV";
+                                string fileName=pckToSend + fileInPack.ToString("00")+".DEV";
 
-                                crc = StaticGlobals.Common.ExtractZipEntry(pck, fileName, mem);
-                                if (crc < 0)
+                                entryIndex = StaticGlobals.Common.ExtractZipEntry(pck, fileName, mem);
+                                if (entryIndex < 0)
                                 {
                                     // The first entry that cannot be extracted abandons the whole
                                     // sync; nothing queued in dbs is sent.
@@ -643,7 +643,7 @@ namespace RalriTec
                                     }
                                 }
 
-                                if (pck[crc].Crc != devCrc)
+                                if (pck[entryIndex].Crc != devCrc)
                                 {                                    
                                     // Only entries whose CRC differs from the device copy, or that
                                     // are absent from it, are sent.
@@ -849,7 +849,7 @@ namespace RalriTec
 
                 StaticGlobals.PWGService.SendLOG(Serial, "DBDiff", "Modalità MassStorage " + Serial);
                 Thread.Sleep(1000);
-                string toutName="";
+                string driveName="";
 
                 int trycount;
                 // Up to 20 attempts 3 s apart, about 60 s, for a new USB device to appear.
@@ -864,7 +864,7 @@ namespace RalriTec
                         {
                             if (u.pnpDeviceID.Contains("VEN_ALIEN") && u.pnpDeviceID.Contains("PROD_MSC_DEVICE&REV_1.0"))
                             {
-                                toutName = u.nome;
+                                driveName = u.nome;
                                 path = u.nome + @"\";
                                 goto CONTINUE;
                             }
@@ -887,10 +887,10 @@ namespace RalriTec
 
             CONTINUE:
                 StaticGlobals.progressForm.SetTitle(StaticGlobals.LOC.GetString("IDS_CREATING_DATABASE"));
-                string FileWrongPath = @"\Database";
-                if (!Directory.Exists(path + FileWrongPath))
+                string databaseFolder = @"\Database";
+                if (!Directory.Exists(path + databaseFolder))
                 {
-                    Directory.CreateDirectory(path + FileWrongPath);
+                    Directory.CreateDirectory(path + databaseFolder);
                 }
 
                 StaticGlobals.progressForm.SetMessage(StaticGlobals.LOC.GetString("IDS_CREATING_DATABASE"));
@@ -899,11 +899,11 @@ namespace RalriTec
                 foreach (var x in files)
                 {
                     StaticGlobals.progressForm.SetMessage(x.Key);
-                    string destName = path + FileWrongPath + @"\" + Path.GetFileName(x.Key);
+                    string destName = path + databaseFolder + @"\" + Path.GetFileName(x.Key);
                     File.WriteAllBytes(destName, x.Value);
                     // A fresh end.txt is written at the drive root after each data file, naming
                     // the folder and the file just copied.
-                    buf = StaticGlobals.PWGIII.CreateEndFile("Ho finito", 'f', FileWrongPath, Path.GetFileName(x.Key));
+                    buf = StaticGlobals.PWGIII.CreateEndFile("Ho finito", 'f', databaseFolder, Path.GetFileName(x.Key));
                     File.WriteAllBytes(path + @"end.txt", buf);
                     StaticGlobals.PWGService.SendLOG(Serial, "DBDiff", "Start Copy " + Serial);
                     Thread.Sleep(1000);  
@@ -913,23 +913,21 @@ namespace RalriTec
                     TIMER_bar = 0;                 
                     ProgressTimer.Enabled = true;
 
-                    int checkprogress=0;
                     // Fixed wait of 30 one-second steps per file, regardless of file size.
                     for (int endcheck = 0; endcheck < 30; endcheck++)
                     {
-                        checkprogress = TIMER_bar;
-                        ProgressMessageTest(PROGRESS_MESSAGE.INCREMENT, checkprogress);
+                        ProgressMessageTest(PROGRESS_MESSAGE.INCREMENT, TIMER_bar);
                         
                         Thread.Sleep(1000);
                     }
 
-                    StaticGlobals.PWGIII.LaunchChkDsk(toutName);					
+                    StaticGlobals.PWGIII.LaunchChkDsk(driveName);					
                     // Waits with no upper limit until end.txt no longer exists on the drive,
                     // checking every 2 s and running LaunchChkDsk on the drive each time.
                     while (File.Exists(path + @"\end.txt"))
                     {
                         Thread.Sleep(2000);
-                        StaticGlobals.PWGIII.LaunchChkDsk(toutName);
+                        StaticGlobals.PWGIII.LaunchChkDsk(driveName);
                     }
 
                     // The copied data file is deleted from the drive only after end.txt has gone.
@@ -949,7 +947,6 @@ namespace RalriTec
                 ProgressTimer.Enabled = true;
 
                 int timeout = 0;
-                int checkforconnection = 0;
                 // Inverse of the earlier loop: waits until USB_CONNECT sets ForceReconnectionUSB
                 // back to non-zero after the session-end marker is written.
                 while (ForceReconnectionUSB == 0)
@@ -973,8 +970,7 @@ namespace RalriTec
                         goto END;
                     }
 
-                    checkforconnection = TIMER_bar;
-                    ProgressMessageTest(PROGRESS_MESSAGE.INCREMENT, checkforconnection);
+                    ProgressMessageTest(PROGRESS_MESSAGE.INCREMENT, TIMER_bar);
 
                     // ProgressTimer cannot tick while this loop holds the UI thread, so each pass
                     // waits a second and counts that tick itself.
@@ -1021,7 +1017,7 @@ namespace RalriTec
         }
         private void ProgressMessageTest(CommonResources.PROGRESS_MESSAGE Code, int Value)
         {
-            StaticGlobals.Common.SendMessage(StaticGlobals.progressForm.Handle, 32769u, (IntPtr)(int)Code, (IntPtr)Value);
+            StaticGlobals.Common.SendMessage(StaticGlobals.progressForm.Handle, 0x8001u, (IntPtr)(int)Code, (IntPtr)Value);
         }
 
         /// <summary>
