@@ -61,7 +61,7 @@ namespace RalriTec
 
         private void buttonBackup_Click(object sender, EventArgs e)
         {
-            int num;
+            int err;
             byte[] buffer = null;
             try
             {
@@ -73,15 +73,15 @@ namespace RalriTec
                 StaticGlobals.DisableTreeMenu();
                 StaticGlobals.DisplayStatus("IDS_BACKING_UP");
                 byte status = 0;
-                if ((num = StaticGlobals.PWGIII.Get_Status(0, ref status)) != 0)
+                if ((err = StaticGlobals.PWGIII.Get_Status(0, ref status)) != 0)
                 {
-                    StaticGlobals.LOC.ErrorMessage(StaticGlobals.PWGIII.ErrorText(num));
+                    StaticGlobals.LOC.ErrorMessage(StaticGlobals.PWGIII.ErrorText(err));
                 }
                 else
                 {
                     string msg = "";
                     // The device status byte decides the action. Only 0x55 and 0xA0 through 0xA5
-                    // (160 is 0xA0) start a download. The other listed values only show a warning.
+                    // start a download. The other listed values only show a warning.
                     switch (status)
                     {
                         case 0:
@@ -101,22 +101,22 @@ namespace RalriTec
                             break;
 
                         case 0x55:
-                        case 160:
+                        case 0xa0:
                         case 0xa1:
                         case 0xa2:
                         case 0xa3:
                         case 0xa4:
                         case 0xa5:
                             // A failed download shows the fixed USB_ERROR_BACKUP text, not
-                            // ErrorText(num).
-                            if ((num = StaticGlobals.PWGIII.Download_Backup(0, ref buffer)) != 0)
+                            // ErrorText(err).
+                            if ((err = StaticGlobals.PWGIII.Download_Backup(0, ref buffer)) != 0)
                             {
                                 StaticGlobals.LOC.ErrorMessage("USB_ERROR_BACKUP");
                             }
                             else
                             {
                                 StaticGlobals.LOC.WaitMessage("IDS_BACKUP_OK");
-                                if (num == 0)
+                                if (err == 0)
                                 {
                                     // The save dialog appears only after the download succeeds.
                                     // Cancelling it discards the backup without writing a file.
@@ -166,9 +166,9 @@ namespace RalriTec
                     this.buttonRestore.Enabled = false;
                     StaticGlobals.DisableTreeMenu();
                     StaticGlobals.DisplayStatus("IDS_RESTORING");
-                    int num = StaticGlobals.PWGIII.Upload_Backup(0, dialog.FileName);
+                    int err = StaticGlobals.PWGIII.Upload_Backup(0, dialog.FileName);
                     Cursor.Current = Cursors.Default;
-                    if (num != 0)
+                    if (err != 0)
                     {
                         StaticGlobals.LOC.ErrorMessage("USB_ERROR_RESTORE");
                     }

@@ -58,7 +58,7 @@ namespace RalriTec
 
         private void buttonErase_Click(object sender, EventArgs e)
         {
-            int num;
+            int err;
             try
             {
                 if (StaticGlobals.LOC.QuestionMessage("IDS_CONFIRM_ERASE") != DialogResult.Yes)
@@ -68,16 +68,16 @@ namespace RalriTec
                 StaticGlobals.DisableTreeMenu();
                 StaticGlobals.DisplayStatus("IDS_ERASING");
                 byte status = 0;
-                if ((num = StaticGlobals.PWGIII.Get_Status(0, ref status)) != 0)
+                if ((err = StaticGlobals.PWGIII.Get_Status(0, ref status)) != 0)
                 {
-                    StaticGlobals.LOC.ErrorMessage(StaticGlobals.PWGIII.ErrorText(num));
+                    StaticGlobals.LOC.ErrorMessage(StaticGlobals.PWGIII.ErrorText(err));
                 }
                 else if (status != 0x55 && (status < 0xa0 || status > 0xa5))
                 {
                     // Solo gli stati che permettono il backup hanno dati memorizzati
                     StaticGlobals.LOC.WarningMessage("IDS_NOT_ERASABLE");
                 }
-                else if ((num = StaticGlobals.PWGIII.Erase_Unique(0)) != 0)
+                else if ((err = StaticGlobals.PWGIII.Erase_Unique(0)) != 0)
                 {
                     StaticGlobals.LOC.ErrorMessage("USB_ERASE_ERR");
                 }

@@ -54,7 +54,7 @@ namespace RalriTec
 
         private void buttonRecovery_Click(object sender, EventArgs e)
         {
-            int num;
+            int err;
             byte[] buffer = null;
             string fileName = Path.Combine(StaticGlobals.WorkingDir, "Recovery.bak");
             try
@@ -63,14 +63,14 @@ namespace RalriTec
                 this.buttonRecovery.Enabled = false;
                 StaticGlobals.DisableTreeMenu();
                 StaticGlobals.DisplayStatus("IDS_RECOVERY_BACKUP_IN_PROGRESS");
-                if ((num = StaticGlobals.PWGIII.Download_Backup(0, ref buffer)) == 0)
+                if ((err = StaticGlobals.PWGIII.Download_Backup(0, ref buffer)) == 0)
                 {
                     File.WriteAllBytes(fileName, buffer);
                     StaticGlobals.DisplayStatus("IDS_RECOVERY_RESTORE_IN_PROGRESS");
-                    num = StaticGlobals.PWGIII.Upload_Backup(0, fileName);
+                    err = StaticGlobals.PWGIII.Upload_Backup(0, fileName);
                 }
                 Cursor.Current = Cursors.Default;
-                if (num != 0)
+                if (err != 0)
                 {
                     StaticGlobals.LOC.ErrorMessage("IDS_RECOVERY_ERROR");
                 }
