@@ -41,8 +41,7 @@ namespace RalriTec
             OpenFileDialog open = new OpenFileDialog();
             {
 
-                // Strips the leading dot, so ".SLT" becomes "SLT".
-                open.DefaultExt = ".SLT".Substring(1, ".SLT".Length - 1);
+                open.DefaultExt = "SLT";
                 open.Filter = "Template files (*.SLT)|*.SLT";
             }
 
