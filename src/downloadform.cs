@@ -100,12 +100,12 @@ namespace RalriTec
             bool ori1 = false;
             bool ori2 = false;
 
-            byte[] ori1000 = null;
-            byte[] ori2000 = null;
+            byte[] dataVR = null;
+            byte[] dataVR_TCM = null;
 
             bool completed = false;
 
-            string Description = ""; ;
+            string Description = "";
 
             // Every slot is reset before reading, so on a retry a section absent this time does
             // not keep the text or the enabled button from an earlier attempt.
@@ -172,7 +172,7 @@ namespace RalriTec
                             // The decompressed DATA bytes are copied aside because M is reused by
                             // every later DownloadSection call. The copy is what the VR lookup
                             // sends to the service.
-                            if (M != null) { ori1000 = new byte[M.Length]; Array.Copy(M, ori1000, M.Length); }
+                            if (M != null) { dataVR = new byte[M.Length]; Array.Copy(M, dataVR, M.Length); }
                             // transform buffer
                             U.BufferToDATA(M, 0, ref U.DATA);
                             // show data
@@ -197,7 +197,7 @@ namespace RalriTec
                             ori1 = U.DATA.CarData.DBDIFFID[5] == 1;
 
                             // Only one DATA section is processed. Without the break, a second
-                            // entry would overwrite U.DATA and ori1000.
+                            // entry would overwrite U.DATA and dataVR.
                             break;
                         }
                     }
@@ -212,7 +212,7 @@ namespace RalriTec
                             if (e != 0) goto comm_error;
                             // decompress buffer
                             if (Compressed) { e = U.GenericDecompress(ref M); if (e != 0) goto comm_error; }
-                            if (M != null) { ori2000 = new byte[M.Length]; Array.Copy(M, ori2000, M.Length); }
+                            if (M != null) { dataVR_TCM = new byte[M.Length]; Array.Copy(M, dataVR_TCM, M.Length); }
                             // transform buffer
                             U.BufferToDATA(M, 0, ref U.DATA_TCM);
                             // show data
@@ -313,7 +313,7 @@ namespace RalriTec
                                         // decompress buffer
                                         if (Compressed) { e = U.GenericDecompress(ref M); if (e != 0) goto comm_error; }
                                         // convert buffer
-                                        U.BufferToSWPC(M, 0, 128, ref U.SWPC);
+                                        U.BufferToSWPC(M, 0, PWGBACKUPDEFS.PWGSTRUCTURE.SWPC_SIZE, ref U.SWPC);
                                     }
                                     break;
                                 #endregion
@@ -327,7 +327,7 @@ namespace RalriTec
                                         // decompress buffer
                                         if (Compressed) { e = U.GenericDecompress(ref M); if (e != 0) goto comm_error; }
                                         // convert buffer
-                                        U.BufferToSWPC(M, 0, 128, ref U.SWPC_TCM);
+                                        U.BufferToSWPC(M, 0, PWGBACKUPDEFS.PWGSTRUCTURE.SWPC_SIZE, ref U.SWPC_TCM);
                                     }
                                     break;
                                 #endregion
@@ -670,7 +670,7 @@ namespace RalriTec
                             e = PWGGlobals.StaticGlobals.PWGService.UploadStatistics(PWGGlobals.StaticGlobals.masterDevice.Info.OwnerID, strEcuID);
                         }
 
-                        byte[] vr = null;
+                        byte[] originalBytes = null;
 
                         string nome = string.Empty;
                         // The online fetch is offered only for a unit whose DATA block asked for
@@ -685,7 +685,7 @@ namespace RalriTec
                                 PWGGlobals.StaticGlobals.LOC.WarningMessage("IDS_LOAD_MANUALLY_ORI");
                                 if (PWGGlobals.StaticGlobals.LOC.QuestionMessage("IDS_DOWNLOAD_ORI") == DialogResult.Yes)
                                 {
-                                    e = SaveFileFromDataBank(U.DATA, ori1000, ref U.SWPC, ref vr, ref nome);
+                                    e = SaveFileFromDataBank(U.DATA, dataVR, ref U.SWPC, ref originalBytes, ref nome);
                                     // Codes come from SaveFileFromDataBank: 1 means the signature
                                     // failed, 2 means zip extraction failed, 3 means the file was
                                     // rejected or the user declined (already reported there), 4
@@ -716,7 +716,7 @@ namespace RalriTec
                                 PWGGlobals.StaticGlobals.LOC.WarningMessage("IDS_LOAD_MANUALLY_ORI");
                                 if (PWGGlobals.StaticGlobals.LOC.QuestionMessage("IDS_DOWNLOAD_ORI") == DialogResult.Yes)
                                 {
-                                    e = SaveFileFromDataBank(U.DATA_TCM, ori2000, ref U.SWPC_TCM, ref vr, ref nome);
+                                    e = SaveFileFromDataBank(U.DATA_TCM, dataVR_TCM, ref U.SWPC_TCM, ref originalBytes, ref nome);
                                     switch (e)
                                     {
                                         case 1:
@@ -764,11 +764,11 @@ namespace RalriTec
                     string errMessage = "";
                     switch (e)
                     {
-                        case 96:
+                        case (int)PWGCOMMAND.PWGIIIResult.PWGIII_ERROR_DEVICE_EMPTY:
                             errMessage = PWGGlobals.StaticGlobals.LOC.GetString("U_FILE_NOTFOUND");
                             PWGGlobals.StaticGlobals.LOC.ErrorMessage("IDS_DEVICE_EMPTY");
                             break;
-                        case 97:
+                        case (int)PWGCOMMAND.PWGIIIResult.PWGIII_ERROR_DECOMPRESSING:
                             errMessage = PWGGlobals.StaticGlobals.LOC.GetString("U_FILE_ERROR_DECOMPRESS");
                             break;
                         default:
@@ -804,17 +804,17 @@ namespace RalriTec
 
         /// <summary>
         /// Writes Data first and checks the checksum afterwards. A checksum warning therefore never
-        /// prevents or removes the saved file. DeafultName true means an original: it is named
+        /// prevents or removes the saved file. DefaultName true means an original: it is named
         /// after the unit's CAL description and saved as .ori. Otherwise the default extension is
         /// .bin.
         /// </summary>
-        private void SaveFile(byte[] Data, bool DeafultName, bool EcuMotore)
+        private void SaveFile(byte[] Data, bool DefaultName, bool EcuMotore)
         {
             SaveFileDialog dlg = new SaveFileDialog();
 
             string fileName = "";
 
-            if (DeafultName == true)
+            if (DefaultName == true)
             {
                 if (EcuMotore == true)
                 {
@@ -1122,8 +1122,7 @@ namespace RalriTec
             string nomeFinale = "";
             string nomeDialogSave = "";
 
-            // Protocols in this list are looked up by the DATA bytes rather than by name. 182
-            // appears twice, which has no effect on the result.
+            // Protocols in this list are looked up by the DATA bytes rather than by name.
             if ((bufferData.CarData.PWG_Protocol == 99)
                 || (bufferData.CarData.PWG_Protocol == 268)
                 || (bufferData.CarData.PWG_Protocol == 100)
@@ -1156,7 +1155,6 @@ namespace RalriTec
                 || (bufferData.CarData.PWG_Protocol == 182)
                 || (bufferData.CarData.PWG_Protocol == 185)
                 || (bufferData.CarData.PWG_Protocol == 199)
-                || (bufferData.CarData.PWG_Protocol == 182)
                 || (bufferData.CarData.PWG_Protocol == 209)
                 || (bufferData.CarData.PWG_Protocol == 217)
                 || (bufferData.CarData.PWG_Protocol == 226)
@@ -1212,8 +1210,7 @@ namespace RalriTec
             // Any failure from either lookup is reported to the caller as 4.
             if (e != 0) return 4;
 
-            const string user = "tmp";
-            string folder = Path.Combine(PWGGlobals.StaticGlobals.UpdateDir, user);
+            string folder = Path.Combine(PWGGlobals.StaticGlobals.UpdateDir, "tmp");
             if (!Directory.Exists(folder)) Directory.CreateDirectory(folder);
 
             string fileZip = Path.Combine(folder, nomeZip);
@@ -1266,7 +1263,7 @@ namespace RalriTec
 
             // The extension comes from nomeDialogSave. It is empty on the VR path, so
             // Path.GetExtension returns "" and the suggested name has no extension.
-            dlg.FileName = Path.GetFileNameWithoutExtension(fileZip) + @"" + Path.GetExtension(nomeDialogSave);
+            dlg.FileName = Path.GetFileNameWithoutExtension(fileZip) + Path.GetExtension(nomeDialogSave);
 
             // Cancelling the dialog still returns the file through Original with code 0. Only the
             // local copy is skipped.
