@@ -256,7 +256,7 @@ namespace RalriTec
 
                     foreach (s_INDEX_ENTRY tmpEntry in U.INDEX.SectionList)
                     {
-                        if (tmpEntry.Type == 0x00)//ECM
+                        if (tmpEntry.Type == (byte)SECTION_ID.ECM_DATA)//ECM
                         {
                             _dataPresence_ECU = true;
                             break;
@@ -267,7 +267,7 @@ namespace RalriTec
                     {
                         // First throws if no section has this type. The presence loop above only
                         // guarantees type 0, so types 8 and 1 below are assumed to come with it.
-                        int DataSize = (int)U.INDEX.SectionList.First(x => x.Type.Equals(0)).Length;
+                        int DataSize = (int)U.INDEX.SectionList.First(x => x.Type.Equals((byte)SECTION_ID.ECM_DATA)).Length;
 
                         // ==== DownloadUniqueInfo, CarData ====
                         r = StaticGlobals.PWGIII.DownloadSection(0, (int)SECTION_ID.ECM_DATA, DataSize, ref mBuffer);
@@ -308,7 +308,7 @@ namespace RalriTec
                         textBoxOriSize.Text = U.DATA.CarData.OriSize.ToString();
 
                         // SWPC Section
-                        int SwpcSize = (int)U.INDEX.SectionList.First(x => x.Type.Equals(8)).Length;
+                        int SwpcSize = (int)U.INDEX.SectionList.First(x => x.Type.Equals((byte)SECTION_ID.ECM_SWPC)).Length;
 
                         // ==== DownloadUniqueInfo, Conguration ====
                         r = StaticGlobals.PWGIII.DownloadSection(0, (int)SECTION_ID.ECM_SWPC, SwpcSize, ref mBuffer);
@@ -323,10 +323,10 @@ namespace RalriTec
                         U.BufferToSWPC(mBuffer, 0, (uint)mBuffer.Length, ref U.SWPC);
                         // Byte 5 of DBDIFFID equal to 1 marks a unit whose mods are stored as
                         // diffs, so its original is needed to rebuild them.
-                        _IsSetDiff_ECU = U.DATA.CarData.DBDIFFID[5] == 1 ? true : false;
+                        _IsSetDiff_ECU = U.DATA.CarData.DBDIFFID[5] == 1;
 
                         // Ori Section
-                        int OriSize = (int)U.INDEX.SectionList.First(x => x.Type.Equals(1)).Length;
+                        int OriSize = (int)U.INDEX.SectionList.First(x => x.Type.Equals((byte)SECTION_ID.ECM_ORI)).Length;
 
                         // ==== DownloadUniqueInfo, ORI ====
                         r = StaticGlobals.PWGIII.DownloadSection(0, (int)SECTION_ID.ECM_ORI, OriSize, ref mBuffer);
@@ -384,7 +384,7 @@ namespace RalriTec
 
                     foreach (s_INDEX_ENTRY tmpEntry in U.INDEX.SectionList)
                     {
-                        if (tmpEntry.Type == 0x10)//TCM
+                        if (tmpEntry.Type == (byte)SECTION_ID.TCM_DATA)//TCM
                         {
                             _dataPresence_TCM = true;
                             break;
@@ -393,7 +393,7 @@ namespace RalriTec
 
                     if (_dataPresence_TCM)
                     {
-                        int DataSize = (int)U.INDEX.SectionList.First(x => x.Type.Equals(16)).Length;
+                        int DataSize = (int)U.INDEX.SectionList.First(x => x.Type.Equals((byte)SECTION_ID.TCM_DATA)).Length;
 
                         // ==== DownloadUniqueInfo, CarData ====
                         r = StaticGlobals.PWGIII.DownloadSection(0, (int)SECTION_ID.TCM_DATA, DataSize, ref mBuffer2);
@@ -413,7 +413,7 @@ namespace RalriTec
                         U.BufferToDATA(mBuffer2, 0, ref U.DATA_TCM);
 
                         // Conf TCM Section size
-                        int SwpcSizeTCM = (int)U.INDEX.SectionList.First(x => x.Type.Equals(19)).Length;
+                        int SwpcSizeTCM = (int)U.INDEX.SectionList.First(x => x.Type.Equals((byte)SECTION_ID.TCM_SWPC)).Length;
 
                         // ==== DownloadUniqueInfo, Configuration ====
                         r = StaticGlobals.PWGIII.DownloadSection(0, (int)SECTION_ID.TCM_SWPC, SwpcSizeTCM, ref mBuffer2);
@@ -430,9 +430,9 @@ namespace RalriTec
                         // association section
                         foreach (s_INDEX_ENTRY tmpEntry in U.INDEX.SectionList)
                         {
-                            if (tmpEntry.Type == 0xA1)
+                            if (tmpEntry.Type == (byte)SECTION_ID.ASSOCIATE)
                             {
-                                int AssSize = (int)U.INDEX.SectionList.First(x => x.Type.Equals(161)).Length;
+                                int AssSize = (int)U.INDEX.SectionList.First(x => x.Type.Equals((byte)SECTION_ID.ASSOCIATE)).Length;
 
                                 r = StaticGlobals.PWGIII.DownloadSection(0, (int)SECTION_ID.ASSOCIATE, AssSize, ref mBuffer2);
                                 if (r != 0) goto MY_EXIT3;
@@ -448,10 +448,10 @@ namespace RalriTec
                             }
                         }
 
-                        _IsSetDiff_TCM = U.DATA_TCM.CarData.DBDIFFID[5] == 1 ? true : false;
+                        _IsSetDiff_TCM = U.DATA_TCM.CarData.DBDIFFID[5] == 1;
 
                         // Ori TCM section size
-                        int OriSizeTCM = (int)U.INDEX.SectionList.First(x => x.Type.Equals(17)).Length;
+                        int OriSizeTCM = (int)U.INDEX.SectionList.First(x => x.Type.Equals((byte)SECTION_ID.TCM_ORI)).Length;
 
                         // ==== DownloadUniqueInfo, ORI ====
                         r = StaticGlobals.PWGIII.DownloadSection(0, (int)SECTION_ID.TCM_ORI, OriSizeTCM, ref mBuffer2);
@@ -584,7 +584,7 @@ namespace RalriTec
 					{
 						switch(tmpEntry.Type)
 						{
-							case 0x06: // ECM_MOD1
+							case (byte)SECTION_ID.ECM_MOD1:
 								// DownloadUniqueInfo, MOD_1
                                 r = StaticGlobals.PWGIII.DownloadSection(0, (int)tmpEntry.Type, (int)tmpEntry.Length, ref mBuffer); if(r != 0) goto MY_EXIT;
                                 if (Compressed)
@@ -599,7 +599,7 @@ namespace RalriTec
 								U.MOD1.Present			 = true;
 								break;
 
-							case 0x40: // ECM_DIFF1
+							case (byte)SECTION_ID.ECM_DIFF1:
 								// DownloadUniqueInfo, DIFF_1
                                 r = StaticGlobals.PWGIII.DownloadSection(0, (int)tmpEntry.Type, (int)tmpEntry.Length, ref mBuffer); if (r != 0) goto MY_EXIT;
                                 if (Compressed)
@@ -617,7 +617,7 @@ namespace RalriTec
 								U.MOD1.Present			 = true;
 								break;
 
-							case 0x07: // ECM_MOD2
+							case (byte)SECTION_ID.ECM_MOD2:
 								// DownloadUniqueInfo, MOD_2
                                 r = StaticGlobals.PWGIII.DownloadSection(0, (int)tmpEntry.Type, (int)tmpEntry.Length, ref mBuffer); if (r != 0) goto MY_EXIT;
                                 if (Compressed)
@@ -632,7 +632,7 @@ namespace RalriTec
 								U.MOD2.Present			 = true;
 								break;
 
-							case 0x41: // ECM_DIFF2
+							case (byte)SECTION_ID.ECM_DIFF2:
 								// DownloadUniqueInfo, DIFF_2
 								r = StaticGlobals.PWGIII.DownloadSection(0, (int)tmpEntry.Type, (int)tmpEntry.Length, ref mBuffer); if(r != 0) goto MY_EXIT;
                                 if (Compressed)
@@ -648,7 +648,7 @@ namespace RalriTec
 								U.MOD2.Present			 = true;
 								break;
 
-							case 0x20: // ECM_MOD3
+							case (byte)SECTION_ID.ECM_MOD3:
 								// DownloadUniqueInfo, MOD_3
                                 r = StaticGlobals.PWGIII.DownloadSection(0, (int)tmpEntry.Type, (int)tmpEntry.Length, ref mBuffer); if (r != 0) goto MY_EXIT;
                                 if (Compressed)
@@ -663,7 +663,7 @@ namespace RalriTec
 								U.MOD3.Present			 = true;
 								break;
 
-							case 0x42: // ECM_DIFF3
+							case (byte)SECTION_ID.ECM_DIFF3:
 								// DownloadUniqueInfo, DIFF_3
 								r = StaticGlobals.PWGIII.DownloadSection(0, (int)tmpEntry.Type, (int)tmpEntry.Length, ref mBuffer); if(r != 0) goto MY_EXIT;
                                 if (Compressed)
@@ -679,7 +679,7 @@ namespace RalriTec
 								U.MOD3.Present			 = true;
 								break;
 
-							case 0x21: // ECM_MOD4
+							case (byte)SECTION_ID.ECM_MOD4:
 								// DownloadUniqueInfo, MOD_4
                                 r = StaticGlobals.PWGIII.DownloadSection(0, (int)tmpEntry.Type, (int)tmpEntry.Length, ref mBuffer); if (r != 0) goto MY_EXIT;
                                 if (Compressed)
@@ -694,7 +694,7 @@ namespace RalriTec
 								U.MOD4.Present			 = true;
 								break;
 
-							case 0x43: // ECM_DIFF4
+							case (byte)SECTION_ID.ECM_DIFF4:
 								// DownloadUniqueInfo, DIFF_4
 								r = StaticGlobals.PWGIII.DownloadSection(0, (int)tmpEntry.Type, (int)tmpEntry.Length, ref mBuffer); if(r != 0) goto MY_EXIT;
                                 if (Compressed)
@@ -710,7 +710,7 @@ namespace RalriTec
 								U.MOD4.Present			 = true;
 								break;
 
-							case 0x22: // ECM_MOD5
+							case (byte)SECTION_ID.ECM_MOD5:
 								// DownloadUniqueInfo, MOD_5
                                 r = StaticGlobals.PWGIII.DownloadSection(0, (int)tmpEntry.Type, (int)tmpEntry.Length, ref mBuffer); if (r != 0) goto MY_EXIT;
                                 if (Compressed)
@@ -725,7 +725,7 @@ namespace RalriTec
 								U.MOD5.Present			 = true;
 								break;
 
-							case 0x44: // ECM_DIFF5
+							case (byte)SECTION_ID.ECM_DIFF5:
 								// DownloadUniqueInfo, DIFF_5
 								r = StaticGlobals.PWGIII.DownloadSection(0, (int)tmpEntry.Type, (int)tmpEntry.Length, ref mBuffer); if(r != 0) goto MY_EXIT;
                                 if (Compressed)
@@ -741,7 +741,7 @@ namespace RalriTec
 								U.MOD5.Present			 = true;
 								break;
 
-                            case 0x28: // TCM_MOD1
+                            case (byte)SECTION_ID.TCM_MOD1:
                                 // DownloadUniqueInfo, MOD_TCM
                                 r = StaticGlobals.PWGIII.DownloadSection(0, (int)tmpEntry.Type, (int)tmpEntry.Length, ref mBuffer2); if (r != 0) goto MY_EXIT3;
                                 if (Compressed)
@@ -758,7 +758,7 @@ namespace RalriTec
                                 buttonAnnullaMOD1_2.Enabled = true;
                                 break;
 							   
-                            case 0x48: // TCM_DIFF1
+                            case (byte)SECTION_ID.TCM_DIFF1:
                                 // DownloadUniqueInfo, DIFF_TCM
                                 r = StaticGlobals.PWGIII.DownloadSection(0, (int)tmpEntry.Type, (int)tmpEntry.Length, ref mBuffer2); if (r != 0) goto MY_EXIT3;
                                 if (Compressed)
@@ -778,7 +778,7 @@ namespace RalriTec
                                 buttonAnnullaMOD1_2.Enabled = true;
                                 break;
 
-                            case 0x29: // TCM_MOD2
+                            case (byte)SECTION_ID.TCM_MOD2:
                                 // DownloadUniqueInfo, MOD_TCM
                                 r = StaticGlobals.PWGIII.DownloadSection(0, (int)tmpEntry.Type, (int)tmpEntry.Length, ref mBuffer2); if (r != 0) goto MY_EXIT3;
                                 if (Compressed)
@@ -795,7 +795,7 @@ namespace RalriTec
                                 buttonAnnullaMOD2_2.Enabled = true;
                                 break;
 
-                            case 0x49: // TCM_DIFF2
+                            case (byte)SECTION_ID.TCM_DIFF2:
                                 // DownloadUniqueInfo, DIFF_TCM
                                 r = StaticGlobals.PWGIII.DownloadSection(0, (int)tmpEntry.Type, (int)tmpEntry.Length, ref mBuffer2); if (r != 0) goto MY_EXIT3;
                                 if (Compressed)
@@ -819,7 +819,7 @@ namespace RalriTec
 							// Their text is read-only and browsing is blocked until the entry is
 							// deleted, and the flags tell the delete handler which section to
 							// clear.
-							case 48: // DESC_MOD_1
+							case (byte)SECTION_ID.ECM_MODDESC1:
 								r = StaticGlobals.PWGIII.Read_Description(0, (int)tmpEntry.Type, ref strDesc); if(r != 0) goto MY_EXIT;
 								
 								textBoxDescMOD1.Text     = strDesc;
@@ -829,7 +829,7 @@ namespace RalriTec
 								MOD1FromDb = true;
 								break;
 
-							case 80: // DESC_DIFF_1
+							case (byte)SECTION_ID.ECM_DIFFDESC1:
 								r = StaticGlobals.PWGIII.Read_Description(0, (int)tmpEntry.Type, ref strDesc); if(r != 0) goto MY_EXIT;
 								
 								textBoxDescMOD1.Text     = strDesc;
@@ -840,7 +840,7 @@ namespace RalriTec
 								MOD1IsDiff = true;
 								break;
 							   
-							case 49: // DESC_MOD_2
+							case (byte)SECTION_ID.ECM_MODDESC2:
 								r = StaticGlobals.PWGIII.Read_Description(0, (int)tmpEntry.Type, ref strDesc); if(r != 0) goto MY_EXIT;
 								
 								textBoxDescMOD2.Text = strDesc;
@@ -850,7 +850,7 @@ namespace RalriTec
 								MOD2FromDb = true;
 								break;
 
-							case 81: // DESC_DIFF_2
+							case (byte)SECTION_ID.ECM_DIFFDESC2:
 								r = StaticGlobals.PWGIII.Read_Description(0, (int)tmpEntry.Type, ref strDesc); if(r != 0) goto MY_EXIT;
 								
 								textBoxDescMOD2.Text     = strDesc;
@@ -861,7 +861,7 @@ namespace RalriTec
 								MOD2IsDiff = true;
 								break;
 							   
-							case 50: // DESC_MOD_3
+							case (byte)SECTION_ID.ECM_MODDESC3:
 								r = StaticGlobals.PWGIII.Read_Description(0, (int)tmpEntry.Type, ref strDesc); if(r != 0) goto MY_EXIT;
 								
 								textBoxDescMOD3.Text = strDesc;
@@ -871,7 +871,7 @@ namespace RalriTec
 								MOD3FromDb = true;
 								break;
 
-							case 82: // DESC_DIFF_3
+							case (byte)SECTION_ID.ECM_DIFFDESC3:
 								r = StaticGlobals.PWGIII.Read_Description(0, (int)tmpEntry.Type, ref strDesc); if(r != 0) goto MY_EXIT;
 								
 								textBoxDescMOD3.Text     = strDesc;
@@ -882,7 +882,7 @@ namespace RalriTec
 								MOD3IsDiff = true;
 								break;
 							   
-							case 51: // DESC_MOD_4
+							case (byte)SECTION_ID.ECM_MODDESC4:
 								r = StaticGlobals.PWGIII.Read_Description(0, (int)tmpEntry.Type, ref strDesc); if(r != 0) goto MY_EXIT;
 								
 								textBoxDescMOD4.Text = strDesc;
@@ -892,7 +892,7 @@ namespace RalriTec
 								MOD4FromDb = true;
 								break;
 
-							case 83: // DESC_DIFF_4
+							case (byte)SECTION_ID.ECM_DIFFDESC4:
 								r = StaticGlobals.PWGIII.Read_Description(0, (int)tmpEntry.Type, ref strDesc); if(r != 0) goto MY_EXIT;
 								
 								textBoxDescMOD4.Text     = strDesc;
@@ -903,7 +903,7 @@ namespace RalriTec
 								MOD4IsDiff = true;
 								break;
 							   
-							case 52: // DESC_MOD_5
+							case (byte)SECTION_ID.ECM_MODDESC5:
 								r = StaticGlobals.PWGIII.Read_Description(0, (int)tmpEntry.Type, ref strDesc); if(r != 0) goto MY_EXIT;
 								
 								textBoxDescMOD5.Text = strDesc;
@@ -913,7 +913,7 @@ namespace RalriTec
 								MOD5FromDb = true;
 								break;
 
-							case 84: // DESC_DIFF_5
+							case (byte)SECTION_ID.ECM_DIFFDESC5:
 								r = StaticGlobals.PWGIII.Read_Description(0, (int)tmpEntry.Type, ref strDesc); if(r != 0) goto MY_EXIT;
 								
 								textBoxDescMOD5.Text     = strDesc;
@@ -924,7 +924,7 @@ namespace RalriTec
 								MOD5IsDiff = true;
 								break;
 
-                            case 56: // DESC_MOD_TCM1
+                            case (byte)SECTION_ID.TCM_MODDESC1:
                                 r = StaticGlobals.PWGIII.Read_Description(0, (int)tmpEntry.Type, ref strDesc); if (r != 0) goto MY_EXIT3;
 
                                 textBoxDescMOD1_2.Text = strDesc;
@@ -938,7 +938,7 @@ namespace RalriTec
                                 MOD1_2FromDb = true;
                                 break;
 
-                            case 88: // DESC_DIFF_TCM1
+                            case (byte)SECTION_ID.TCM_DIFFDESC1:
                                 r = StaticGlobals.PWGIII.Read_Description(0, (int)tmpEntry.Type, ref strDesc); if (r != 0) goto MY_EXIT3;
 
                                 textBoxDescMOD1_2.Text = strDesc;
@@ -953,7 +953,7 @@ namespace RalriTec
                                 MOD1_2IsDiff = true;
                                 break;
 
-                            case 57: // DESC_MOD_TCM2
+                            case (byte)SECTION_ID.TCM_MODDESC2:
                                 r = StaticGlobals.PWGIII.Read_Description(0, (int)tmpEntry.Type, ref strDesc); if (r != 0) goto MY_EXIT3;
 
                                 textBoxDescMOD2_2.Text = strDesc;
@@ -967,7 +967,7 @@ namespace RalriTec
                                 MOD2_2FromDb = true;
                                 break;
 
-                            case 89: // DESC_DIFF_TCM2
+                            case (byte)SECTION_ID.TCM_DIFFDESC2:
                                 r = StaticGlobals.PWGIII.Read_Description(0, (int)tmpEntry.Type, ref strDesc); if (r != 0) goto MY_EXIT3;
 
                                 textBoxDescMOD2_2.Text = strDesc;
@@ -1356,8 +1356,6 @@ namespace RalriTec
 
 				buttonAnnullaORI2.Enabled = true; //act button on file ORI
 
-				buttonAnnullaORI2.Enabled = true;
-
 				//act browse button MOD1 TCM
 				buttonBrowseMOD1_2.Enabled = true;
 
@@ -1385,7 +1383,7 @@ namespace RalriTec
                 if (VerifyModForUpload(buffer, Path.GetFileNameWithoutExtension(dlg.FileName),EcuMotore) != 0)
                     return;
 				// Assign data file ->
-				U.AssignSection((SECTION_ID)SECTION_ID.ECM_MOD1, buffer, Path.GetFileName(dlg.FileName));
+				U.AssignSection(SECTION_ID.ECM_MOD1, buffer, Path.GetFileName(dlg.FileName));
 
 				textBoxDescMOD1.Text = Path.GetFileName(dlg.FileName);
 				textBoxDescMOD1.ReadOnly = false;
@@ -1422,7 +1420,7 @@ namespace RalriTec
                 if (VerifyModForUpload(buffer, Path.GetFileNameWithoutExtension(dlg.FileName),EcuMotore) != 0)
                     return;
 
-                U.AssignSection((SECTION_ID)SECTION_ID.ECM_MOD2, buffer, Path.GetFileName(dlg.FileName));
+                U.AssignSection(SECTION_ID.ECM_MOD2, buffer, Path.GetFileName(dlg.FileName));
 				
 				textBoxDescMOD2.Text = Path.GetFileName(dlg.FileName);
 				textBoxDescMOD2.ReadOnly = false;
@@ -1461,7 +1459,7 @@ namespace RalriTec
                     return;
 
 				// Assign data file -> File: 
-				U.AssignSection((SECTION_ID)SECTION_ID.ECM_MOD3, buffer, Path.GetFileName(dlg.FileName));
+				U.AssignSection(SECTION_ID.ECM_MOD3, buffer, Path.GetFileName(dlg.FileName));
 
 				textBoxDescMOD3.Text = Path.GetFileName(dlg.FileName);
 				textBoxDescMOD3.ReadOnly = false;
@@ -1500,7 +1498,7 @@ namespace RalriTec
                     return;
 
 				// Assign data file -> File: 
-				U.AssignSection((SECTION_ID)SECTION_ID.ECM_MOD4, buffer, Path.GetFileName(dlg.FileName));
+				U.AssignSection(SECTION_ID.ECM_MOD4, buffer, Path.GetFileName(dlg.FileName));
 				textBoxDescMOD4.Text = Path.GetFileName(dlg.FileName);
 				textBoxDescMOD4.ReadOnly = false;
 				buttonAnnullaMOD4.Enabled = true;
@@ -1538,7 +1536,7 @@ namespace RalriTec
                     return;
 
 				// Assign data file -> File: 
-				U.AssignSection((SECTION_ID)SECTION_ID.ECM_MOD5, buffer, Path.GetFileName(dlg.FileName));
+				U.AssignSection(SECTION_ID.ECM_MOD5, buffer, Path.GetFileName(dlg.FileName));
 				textBoxDescMOD5.Text = Path.GetFileName(dlg.FileName);
 				textBoxDescMOD5.ReadOnly = false;
 				buttonAnnullaMOD5.Enabled = true;
@@ -1593,7 +1591,7 @@ namespace RalriTec
 				}
 
 				// Assign data file 
-				U.AssignSection((SECTION_ID)SECTION_ID.TCM_MOD1, buffer, Path.GetFileName(dlg.FileName));
+				U.AssignSection(SECTION_ID.TCM_MOD1, buffer, Path.GetFileName(dlg.FileName));
 
 				// The description comes from the assigned section, not from the file name. It is
 				// the string later matched by SearchModTcmFromDesc.
@@ -1664,7 +1662,7 @@ namespace RalriTec
 				}
 
 				// Assign data file 
-				U.AssignSection((SECTION_ID)SECTION_ID.TCM_MOD2, buffer, Path.GetFileName(dlg.FileName));
+				U.AssignSection(SECTION_ID.TCM_MOD2, buffer, Path.GetFileName(dlg.FileName));
 
 				textBoxDescMOD2_2.Text = U.MOD2_TCM.Desc.Description;
 
@@ -2597,11 +2595,11 @@ namespace RalriTec
 					// Checked means manual handling, so no entries are built. Unchecked means
 					// automatic handling, built from the combos.
 					if (checkBoxAssocia.Checked == true)
-						U.ASSOCIATE.TipoGestione = (byte)TcmManual;
+						U.ASSOCIATE.TipoGestione = TcmManual;
 					else
-						U.ASSOCIATE.TipoGestione = (byte)TcmAutomatic;
+						U.ASSOCIATE.TipoGestione = TcmAutomatic;
 
-					if (U.ASSOCIATE.TipoGestione == (byte)TcmAutomatic)
+					if (U.ASSOCIATE.TipoGestione == TcmAutomatic)
 					{
 						// MOD 1 file
 						if (U.MOD1.Present)
@@ -2765,9 +2763,9 @@ namespace RalriTec
 			int SectionCheck = -1;
 
 			if (isECM == true)
-				SectionCheck = 0x00;
+				SectionCheck = (byte)SECTION_ID.ECM_DATA;
 			else
-				SectionCheck = 0x10;
+				SectionCheck = (byte)SECTION_ID.TCM_DATA;
 			
 			if (StaticGlobals.PWGIII.Read_Header(0, ref buffer) != 0)
 				return Data_Present;                // ==> error
@@ -3030,7 +3028,7 @@ namespace RalriTec
 			int r;
 			string d = string.Empty;
 			string tmp_Dir;
-			byte[] decrypt_Buffer = null;
+			byte[] downloaded = null;
 
 			//Generate a signature to identify device
 			r = StaticGlobals.MakeSignature(0, ref d); if (r != 0) 
@@ -3040,11 +3038,11 @@ namespace RalriTec
 			// lookup key.
 			string data_id_to_check = (!String.IsNullOrEmpty(bufferData.CarData.ECUDesc.CAL.Description)) ? (bufferData.CarData.ECUDesc.CAL.Description) : (bufferData.CarData.ECUDesc.SW.Description);
 
-            string DevID = "";
-            string restponse = "";
+            string nomeFinale = "";
+            string nomeZip = "";
             string FileExt = "";
             // Protocols in this list download by device data through DownloadOriFileVR, and the
-            // file name comes back in DevID. All others download by calibration ID, or by software
+            // file name comes back in nomeFinale. All others download by calibration ID, or by software
             // ID when the calibration ID is empty, with a .ori extension on save.
             if (
                 bufferData.CarData.PWG_Protocol == 99 || bufferData.CarData.PWG_Protocol == 268 || bufferData.CarData.PWG_Protocol == 100 ||
@@ -3059,7 +3057,7 @@ namespace RalriTec
                 
                 bufferData.CarData.PWG_Protocol == 224 || bufferData.CarData.PWG_Protocol == 173 || bufferData.CarData.PWG_Protocol == 179 ||
                 bufferData.CarData.PWG_Protocol == 195 || bufferData.CarData.PWG_Protocol == 180 || bufferData.CarData.PWG_Protocol == 182 ||
-                bufferData.CarData.PWG_Protocol == 185 || bufferData.CarData.PWG_Protocol == 199 || bufferData.CarData.PWG_Protocol == 182 ||
+                bufferData.CarData.PWG_Protocol == 185 || bufferData.CarData.PWG_Protocol == 199 ||
                 bufferData.CarData.PWG_Protocol == 209 || bufferData.CarData.PWG_Protocol == 217 || bufferData.CarData.PWG_Protocol == 226 ||
 
                 bufferData.CarData.PWG_Protocol == 202 || bufferData.CarData.PWG_Protocol == 206 || bufferData.CarData.PWG_Protocol == 201 ||
@@ -3073,13 +3071,13 @@ namespace RalriTec
                 bufferData.CarData.PWG_Protocol == 273 || bufferData.CarData.PWG_Protocol == 275 ||
                 bufferData.CarData.PWG_Protocol == 149)
 			{
-				r = StaticGlobals.PWGService.DownloadOriFileVR(StaticGlobals.masterDevice.Info.OwnerID, DataVR, ref decrypt_Buffer, ref DevID);
+				r = StaticGlobals.PWGService.DownloadOriFileVR(StaticGlobals.masterDevice.Info.OwnerID, DataVR, ref downloaded, ref nomeFinale);
                 // DownloadOriFileVR returns 1 when a file was delivered, which is mapped to 0. A
                 // result of 0 means nothing was delivered and is mapped to 2, which the check
                 // below turns into error 4.
                 if (r == 1) // updated
                 {
-                    restponse = DevID;
+                    nomeZip = nomeFinale;
                     r = 0;
                 }
                 else if (r == 0)
@@ -3087,9 +3085,9 @@ namespace RalriTec
             }
 			else
 			{
-				r = StaticGlobals.PWGService.DownloadOriFile(data_id_to_check, StaticGlobals.masterDevice.Info.OwnerID, ref decrypt_Buffer);
+				r = StaticGlobals.PWGService.DownloadOriFile(data_id_to_check, StaticGlobals.masterDevice.Info.OwnerID, ref downloaded);
 
-                restponse = data_id_to_check + ".zip";
+                nomeZip = data_id_to_check + ".zip";
 				FileExt = ".ori";
 			}
 			
@@ -3101,36 +3099,36 @@ namespace RalriTec
 			if (!Directory.Exists(tmp_Dir))
 				Directory.CreateDirectory(tmp_Dir);
 
-			string userAppPath = Path.Combine(tmp_Dir, restponse);
+			string fileZip = Path.Combine(tmp_Dir, nomeZip);
 
 			// The file name comes from the service response. The resolved path must stay inside
 			// tmp_Dir, with a trailing separator, so that a name such as ..\x cannot escape the
 			// folder.
 			string tmpDirFull = Path.GetFullPath(tmp_Dir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-			if (!Path.GetFullPath(userAppPath).StartsWith(tmpDirFull, StringComparison.OrdinalIgnoreCase))
+			if (!Path.GetFullPath(fileZip).StartsWith(tmpDirFull, StringComparison.OrdinalIgnoreCase))
 				return 4;  // ==> error
 
-			FileStream fileToDecrypt = new FileStream(userAppPath, FileMode.Create, FileAccess.Write);
-			fileToDecrypt.Write(decrypt_Buffer, 0, decrypt_Buffer.Length);
-			fileToDecrypt.Close();
+			FileStream fs = new FileStream(fileZip, FileMode.Create, FileAccess.Write);
+			fs.Write(downloaded, 0, downloaded.Length);
+			fs.Close();
 
 			SaveFileDialog saveFile = new SaveFileDialog();
 
-			MemoryStream m = null;
-			ZipFile z = new ZipFile(userAppPath);
+			MemoryStream outputStream = null;
+			ZipFile zip = new ZipFile(fileZip);
 
 			// Each entry is extracted into a fresh stream, so only the last entry in the archive
-			// is kept. If the archive is empty, m stays null.
-			foreach (ZipEntry e in z)
+			// is kept. If the archive is empty, outputStream stays null.
+			foreach (ZipEntry e in zip)
 			{
-				m = new MemoryStream();
-				r = StaticGlobals.Common.ExtractZipEntry(z, e.FileName, m);
-				if (r < 0) { z.Dispose(); return 2; }
+				outputStream = new MemoryStream();
+				r = StaticGlobals.Common.ExtractZipEntry(zip, e.FileName, outputStream);
+				if (r < 0) { zip.Dispose(); return 2; }
 			}
 
-            z.Dispose();
+            zip.Dispose();
 
-			if (MD5Comp.Compare(m.ToArray(), bufferData.MD5Area, bufferData.CarData.OriMd5))
+			if (MD5Comp.Compare(outputStream.ToArray(), bufferData.MD5Area, bufferData.CarData.OriMd5))
 			{
 				if (bufferData.CarData.OriMd5.All(x => x.Equals(0xAF)) == true)
 				{
@@ -3147,17 +3145,17 @@ namespace RalriTec
 				}
 			}
 
-			saveFile.FileName = Path.GetFileNameWithoutExtension(userAppPath) + FileExt;
+			saveFile.FileName = Path.GetFileNameWithoutExtension(fileZip) + FileExt;
 
 			if (saveFile.ShowDialog().Equals(DialogResult.OK))
 			{
-				FileStream fileToDecompress = new FileStream(saveFile.FileName, FileMode.Create, FileAccess.Write);
-				fileToDecompress.Write(m.ToArray(), 0, m.ToArray().Length);
-				fileToDecompress.Close();
+				FileStream fs2 = new FileStream(saveFile.FileName, FileMode.Create, FileAccess.Write);
+				fs2.Write(outputStream.ToArray(), 0, outputStream.ToArray().Length);
+				fs2.Close();
 			}
 
-			Original = new byte[m.ToArray().Length];
-			Array.Copy(m.ToArray(), 0, Original, 0, m.ToArray().Length);
+			Original = new byte[outputStream.ToArray().Length];
+			Array.Copy(outputStream.ToArray(), 0, Original, 0, outputStream.ToArray().Length);
 
 			FileName = Path.GetFileName(saveFile.FileName);
 
