@@ -908,7 +908,7 @@ namespace RalriTec
                     StaticGlobals.PWGService.SendLOG(Serial, "DBDiff", "Start Copy " + Serial);
                     Thread.Sleep(1000);  
 
-                    ProgressMessageTest(PROGRESS_MESSAGE.INIT, 50);
+                    SendProgressMessage(PROGRESS_MESSAGE.INIT, 50);
 
                     TIMER_bar = 0;                 
                     ProgressTimer.Enabled = true;
@@ -916,7 +916,7 @@ namespace RalriTec
                     // Fixed wait of 30 one-second steps per file, regardless of file size.
                     for (int endcheck = 0; endcheck < 30; endcheck++)
                     {
-                        ProgressMessageTest(PROGRESS_MESSAGE.INCREMENT, TIMER_bar);
+                        SendProgressMessage(PROGRESS_MESSAGE.INCREMENT, TIMER_bar);
                         
                         Thread.Sleep(1000);
                     }
@@ -932,7 +932,7 @@ namespace RalriTec
 
                     // The copied data file is deleted from the drive only after end.txt has gone.
                     File.Delete(destName);
-                    ProgressMessageTest(PROGRESS_MESSAGE.COMPLETED, 0);                    
+                    SendProgressMessage(PROGRESS_MESSAGE.COMPLETED, 0);                    
                 }
 
                 // Written once after all files, with a different end-file form than the per-file
@@ -970,7 +970,7 @@ namespace RalriTec
                         goto END;
                     }
 
-                    ProgressMessageTest(PROGRESS_MESSAGE.INCREMENT, TIMER_bar);
+                    SendProgressMessage(PROGRESS_MESSAGE.INCREMENT, TIMER_bar);
 
                     // ProgressTimer cannot tick while this loop holds the UI thread, so each pass
                     // waits a second and counts that tick itself.
@@ -983,11 +983,11 @@ namespace RalriTec
                 ProgressTimer.Enabled = false;
                 TIMER_bar=0;
 
-                ProgressMessageTest(PROGRESS_MESSAGE.INCREMENT, 50);
+                SendProgressMessage(PROGRESS_MESSAGE.INCREMENT, 50);
 
                 Thread.Sleep(1000);
 
-                ProgressMessageTest(PROGRESS_MESSAGE.COMPLETED, 0);
+                SendProgressMessage(PROGRESS_MESSAGE.COMPLETED, 0);
                 Cursor.Current = Cursors.Default;
                 StaticGlobals.PWGService.SendLOG(Serial,"DBDiff","DownloadFile Ok! " + Serial);
                 StaticGlobals.PWGIII.WriteLogMessage(MainDevId, "DownloadFile Ok" + Serial);
@@ -1015,7 +1015,7 @@ namespace RalriTec
         
             return ret;
         }
-        private void ProgressMessageTest(CommonResources.PROGRESS_MESSAGE Code, int Value)
+        private void SendProgressMessage(CommonResources.PROGRESS_MESSAGE Code, int Value)
         {
             StaticGlobals.Common.SendMessage(StaticGlobals.progressForm.Handle, 0x8001u, (IntPtr)(int)Code, (IntPtr)Value);
         }

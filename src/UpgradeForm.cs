@@ -214,7 +214,7 @@ namespace RalriTec
             }
         }
 
-        private void ProgressMessageTest(CommonResources.PROGRESS_MESSAGE Code, int Value)
+        private void SendProgressMessage(CommonResources.PROGRESS_MESSAGE Code, int Value)
         {
             // 0x8001 is in the Windows application-defined message range, so only the progress
             // form's own handler gives it meaning.
